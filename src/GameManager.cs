@@ -303,7 +303,7 @@ public class GameManager : MonoBehaviour
 		System.TimeSpan timeSpan = System.TimeSpan.FromSeconds(timeToUpdate);
 		
 		// convert the TimeSpan to a string formatted as minutes:seconds:milliseconds
-		string textTime = string.Format("{1:D2}:{2:D2}:{3:D3}", timeSpan.Hours, timeSpan.Minutes, timeSpan.Seconds, timeSpan.Milliseconds);
+		string textTime = string.Format("{1:D2}:{2:D2}:{3:D3}", timeSpan.Hours, (int)timeSpan.TotalMinutes, timeSpan.Seconds, timeSpan.Milliseconds);
 
 		return textTime;
 	}

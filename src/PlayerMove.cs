@@ -406,6 +406,7 @@ public class PlayerMove : MonoBehaviour
         }
 
         HandleMovement();
+        HandleLedgeGrabbing();
         HandleWallJumping();
         HandleJumping();
         HandleGroundPound();

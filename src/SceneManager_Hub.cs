@@ -247,7 +247,7 @@ public class SceneManager_Hub : MonoBehaviour
         ui.mainCanvas.SetActive(false);
         // Must be cleared, or an override set by an earlier portal or trigger would keep the
         // camera off the path.
-        cam.cameraOverride = false;
+        cam.camPositionOverride = false;
         cam.camOnPath = true;
         
         finalSequencePath.Play();

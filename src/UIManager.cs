@@ -292,7 +292,7 @@ public class UIManager: MonoBehaviour
     /// </summary>
     private void Start()
     {
-        if (GameManager.instance.level == GameManager.activeScene.Hub)
+        if (GameManager.instance.level == GameManager.activeScene.MainHub)
         {
             managerHub = GameObject.FindGameObjectWithTag("SceneManager").GetComponent<SceneManager_Hub>();
         }

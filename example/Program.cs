@@ -1,0 +1,119 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Text;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+/// <summary>
+/// The engine host: loads the scene named on the command line (default 0, the hub), then plays it
+/// from commands on standard input and prints one status line after each.
+///   ACTION                        press a Rewired action for one frame (Jump, Attack, Submit, ...)
+///   ACTION=VALUE [...] SECONDS    hold action values for that long (Horizontal=1 Glide=1 0.5)
+///   wait SECONDS                  run with no input
+///   key KEYCODE                   press a keyboard key for one frame (F8, Q, Space, ...)
+///   controller TYPE               make Keyboard or Joystick the last active controller
+/// </summary>
+public static class Program
+{
+    public static void Main(string[] args)
+    {
+        bool quit = false;
+        Application.quitting += () => quit = true;
+        SceneManager.sceneLoaded += (scene, mode) => Scenes.Build(scene.buildIndex);
+        Host.LoadScene(args.Length > 0 ? int.Parse(args[0]) : 0);
+        Console.WriteLine(Status());
+        string line;
+        while (!quit && (line = Console.ReadLine()) != null)
+        {
+            string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0 || words[0].StartsWith("#"))
+            {
+                continue;
+            }
+            try
+            {
+                Play(words);
+            }
+            catch (Exception e) when (e is FormatException || e is ArgumentException)
+            {
+                Console.WriteLine("? " + line + ": " + e.Message);
+                continue;
+            }
+            Console.WriteLine(Status());
+        }
+    }
+
+    static float Number(string text)
+    {
+        return float.Parse(text, CultureInfo.InvariantCulture);
+    }
+
+    static void Play(string[] words)
+    {
+        if (words[0] == "wait")
+        {
+            Host.Run(Number(words[1]));
+        }
+        else if (words[0] == "key")
+        {
+            Host.PressKey(Enum.Parse<KeyCode>(words[1]));
+            Host.Step();
+        }
+        else if (words[0] == "controller")
+        {
+            Host.SetController(Enum.Parse<Rewired.ControllerType>(words[1]));
+            Host.Step();
+        }
+        else if (words.Length == 1)
+        {
+            Host.SetAction(words[0], 1f);
+            Host.Step();
+            Host.SetAction(words[0], 0f);
+            Host.Step();
+        }
+        else
+        {
+            List<string> held = new List<string>();
+            for (int i = 0; i < words.Length - 1; i++)
+            {
+                string[] pair = words[i].Split('=');
+                Host.SetAction(pair[0], Number(pair[1]));
+                held.Add(pair[0]);
+            }
+            Host.Run(Number(words[words.Length - 1]));
+            held.ForEach(action => Host.SetAction(action, 0f));
+            Host.Step();
+        }
+    }
+
+    static string Shown(TMPro.TextMeshProUGUI text)
+    {
+        return text && text.gameObject.activeInHierarchy && text.text.Length > 0 ? " \"" + text.text.Replace("\n", " ") + "\"" : null;
+    }
+
+    public static string Status()
+    {
+        StringBuilder line = new StringBuilder();
+        line.AppendFormat(CultureInfo.InvariantCulture, "t={0:0.00} scene={1}", Time.time, SceneManager.GetActiveScene().buildIndex);
+        if (Scenes.Player)
+        {
+            Health health = Scenes.Player.GetComponent<Health>();
+            line.Append(" player=" + Scenes.Player.transform.position + " health=" + health.currentHealth);
+        }
+        GameManager game = GameManager.isActive || UnityEngine.Object.FindObjectOfType<GameManager>() ? GameManager.instance : null;
+        if (game)
+        {
+            line.AppendFormat(" coins={0} platinum={1} crystals={2}", game.currentCoins, game.platinumCoins, game.currentCrystals);
+            line.Append(game.gamePaused ? " paused" : "");
+        }
+        if (Scenes.Events && Scenes.Events.currentSelectedGameObject)
+        {
+            line.Append(" selected=" + Scenes.Events.currentSelectedGameObject.name);
+        }
+        line.Append(Shown(Scenes.Prompt) == null ? "" : " prompt=" + Shown(Scenes.Prompt));
+        line.Append(Shown(Scenes.DialogText) == null ? "" : " dialog=" + Shown(Scenes.DialogText));
+        line.Append(Shown(Scenes.StoryText) == null ? "" : " title=" + Shown(Scenes.StoryText));
+        return line.ToString();
+    }
+}
