@@ -87,33 +87,39 @@ public static class Program
         }
     }
 
-    static string Shown(TMPro.TextMeshProUGUI text)
-    {
-        return text && text.gameObject.activeInHierarchy && text.text.Length > 0 ? " \"" + text.text.Replace("\n", " ") + "\"" : null;
-    }
-
     public static string Status()
     {
         StringBuilder line = new StringBuilder();
         line.AppendFormat(CultureInfo.InvariantCulture, "t={0:0.00} scene={1}", Time.time, SceneManager.GetActiveScene().buildIndex);
         if (Scenes.Player)
         {
-            Health health = Scenes.Player.GetComponent<Health>();
-            line.Append(" player=" + Scenes.Player.transform.position + " health=" + health.currentHealth);
+            line.Append(" player=" + Scenes.Player.transform.position + " health=" + Scenes.Player.GetComponent<Health>().currentHealth);
         }
-        GameManager game = GameManager.isActive || UnityEngine.Object.FindObjectOfType<GameManager>() ? GameManager.instance : null;
+        GameManager game = UnityEngine.Object.FindObjectOfType<GameManager>();
         if (game)
         {
-            line.AppendFormat(" coins={0} platinum={1} crystals={2}", game.currentCoins, game.platinumCoins, game.currentCrystals);
-            line.Append(game.gamePaused ? " paused" : "");
+            line.AppendFormat(" coins={0} platinum={1} crystals={2}{3}", game.currentCoins, game.platinumCoins, game.currentCrystals, game.gamePaused ? " paused" : "");
         }
         if (Scenes.Events && Scenes.Events.currentSelectedGameObject)
         {
             line.Append(" selected=" + Scenes.Events.currentSelectedGameObject.name);
         }
-        line.Append(Shown(Scenes.Prompt) == null ? "" : " prompt=" + Shown(Scenes.Prompt));
-        line.Append(Shown(Scenes.DialogText) == null ? "" : " dialog=" + Shown(Scenes.DialogText));
-        line.Append(Shown(Scenes.StoryText) == null ? "" : " title=" + Shown(Scenes.StoryText));
+        List<string> shown = new List<string>();
+        foreach (KeyValuePair<string, GameObject> panel in Scenes.Panels)
+        {
+            if (panel.Value && panel.Value.activeInHierarchy)
+            {
+                shown.Add(panel.Key);
+            }
+        }
+        line.Append(shown.Count > 0 ? " shown=" + string.Join(",", shown) : "");
+        foreach (KeyValuePair<string, TMPro.TextMeshProUGUI> text in Scenes.Texts)
+        {
+            if (text.Value && text.Value.gameObject.activeInHierarchy && text.Value.text.Length > 0)
+            {
+                line.Append(" " + text.Key + "=\"" + text.Value.text.Replace("\n", " ") + "\"");
+            }
+        }
         return line.ToString();
     }
 }

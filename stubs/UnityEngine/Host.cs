@@ -25,6 +25,9 @@ namespace UnityEngine
             Time.timeScale = 1f;
             Physics.Reset();
             SceneManager.Reset();
+            Application.HostReset();
+            Cursor.HostReset();
+            EventSystems.EventSystem.HostReset();
             Input.HostReset();
             Rewired.ReInput.HostReset();
             LeanTween.HostReset();
