@@ -1,8 +1,6 @@
 using UnityEngine;
 
-/// <summary>
-/// On the player's attack box, which PlayerMove turns on during an attack or dash attack.
-/// </summary>
+// On the player's attack box, which PlayerMove turns on during an attack or dash attack.
 [RequireComponent(typeof(DealDamage))]
 public class AttackBoxTrigger : MonoBehaviour
 {

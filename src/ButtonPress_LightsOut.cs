@@ -1,9 +1,7 @@
 using UnityEngine;
 
-/// <summary>
-/// A lights-out button: stepping on it toggles it and its linked buttons. The puzzle is solved
-/// when no button in the scene's set is lit.
-/// </summary>
+// A lights-out button: stepping on it toggles it and its linked buttons. The puzzle is solved
+// when no button in the scene's set is lit.
 public class ButtonPress_LightsOut : MonoBehaviour
 {
     public bool lit;

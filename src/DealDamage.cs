@@ -1,14 +1,10 @@
 using UnityEngine;
 
-/// <summary>
-/// Damages a victim's Health and knocks its Rigidbody away from this object.
-/// </summary>
+// Damages a victim's Health and knocks its Rigidbody away from this object.
 public class DealDamage : MonoBehaviour
 {
-    /// <summary>
-    /// The push is a velocity change: pushForce horizontally away from this object, pushHeight
-    /// upward (a downward fall is cancelled first so the hop is always the same).
-    /// </summary>
+    // The push is a velocity change: pushForce horizontally away from this object, pushHeight
+    // upward (a downward fall is cancelled first so the hop is always the same).
     public void Attack(GameObject victim, int damage, float pushHeight, float pushForce = 0)
     {
         Health health = victim.GetComponentInParent<Health>();

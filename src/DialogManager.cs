@@ -1,8 +1,6 @@
 using UnityEngine;
 
-/// <summary>
-/// Shows and hides the sign dialog; it starts hidden.
-/// </summary>
+// Shows and hides the sign dialog; it starts hidden.
 public class DialogManager : MonoBehaviour
 {
     [SerializeField]

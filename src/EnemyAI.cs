@@ -1,9 +1,7 @@
 using UnityEngine;
 
-/// <summary>
-/// Lets the player bounce off an enemy it lands on; PlayerMove deals the stomp damage unless the
-/// enemy is immune.
-/// </summary>
+// Lets the player bounce off an enemy it lands on; PlayerMove deals the stomp damage unless the
+// enemy is immune.
 public class EnemyAI : MonoBehaviour
 {
     public bool immuneToBounceAttack;

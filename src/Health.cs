@@ -1,10 +1,8 @@
 using System.Collections;
 using UnityEngine;
 
-/// <summary>
-/// Hit points for the player, enemies and breakables. The player respawns at respawnPos after
-/// dying; anything else spawns spawnOnDeath (if set) and is destroyed.
-/// </summary>
+// Hit points for the player, enemies and breakables. The player respawns at respawnPos after
+// dying; anything else spawns spawnOnDeath (if set) and is destroyed.
 public class Health : MonoBehaviour
 {
     public int originalHealth = 3;
@@ -46,9 +44,7 @@ public class Health : MonoBehaviour
         respawnPos = transform.position;
     }
 
-    /// <summary>
-    /// Called by DealDamage. Hits are ignored while flashing, dead or invincible.
-    /// </summary>
+    // Called by DealDamage. Hits are ignored while flashing, dead or invincible.
     public void TakeDamage(int damage)
     {
         if (flashing || dead || (playerMove && playerMove.invincibilityActive))
@@ -121,9 +117,7 @@ public class Health : MonoBehaviour
         }
     }
 
-    /// <summary>
-    /// Marks the object dead once and ends any flash; false when it was already dead.
-    /// </summary>
+    // Marks the object dead once and ends any flash; false when it was already dead.
     bool Kill()
     {
         if (dead)

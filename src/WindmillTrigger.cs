@@ -1,8 +1,6 @@
 using UnityEngine;
 
-/// <summary>
-/// At the windmill: a player carrying both blades attaches them and the crystal appears, once.
-/// </summary>
+// At the windmill: a player carrying both blades attaches them and the crystal appears, once.
 public class WindmillTrigger : MonoBehaviour
 {
     void Awake()
