@@ -5,7 +5,8 @@ namespace UnityEngine
     {
         public bool enableEmission = true;
         public float duration = 5;
-        public bool isPlaying { get; private set; }
+        // Systems play from the start, as with the engine's default Play On Awake.
+        public bool isPlaying { get; private set; } = true;
 
         public void Play()
         {
