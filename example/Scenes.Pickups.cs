@@ -74,8 +74,6 @@ public static partial class Scenes
 
     static partial void PlacePickups(int index)
     {
-        // "Game Saved" after a crystal is otherwise not reported.
-        Texts["saved"] = Get<GameObject>(UI, "updatePrompt").GetComponent<TextMeshProUGUI>();
         Panels["CRYSTAL!"] = Get<GameObject[]>(UI, "collectedTextLetters")[0];
         if (index == 0)
         {
