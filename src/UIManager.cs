@@ -1028,6 +1028,7 @@ public class UIManager: MonoBehaviour
 
     public void Button_CloseGraphics()
     {
+        GameManager.instance.RevertGraphicsQualitySettings();
         ToggleGraphicsOptions(false);
     }
 

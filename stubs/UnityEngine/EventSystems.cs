@@ -126,8 +126,8 @@ namespace UnityEngine.EventSystems
             }
         }
 
-        // A supported module activates when it asks to and is then processed every frame, the
-        // activating frame included; it is deactivated once disabled or unsupported.
+        // With no current module the supported one is activated at once (asked or not) and not
+        // processed that frame; after that it is processed every frame until disabled or unsupported.
         void Update()
         {
             BaseInputModule m = GetComponent<BaseInputModule>();
@@ -137,12 +137,12 @@ namespace UnityEngine.EventSystems
                 module.DeactivateModule();
                 module = null;
             }
-            if (ok && module == null && m.ShouldActivateModule())
+            if (ok && module == null)
             {
                 module = m;
                 m.ActivateModule();
             }
-            if (module != null)
+            else if (module != null)
             {
                 module.Process();
             }
