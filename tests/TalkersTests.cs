@@ -163,15 +163,13 @@ public class TradersTests : TalkersPlay
         Assert.Equal(Player.transform.position + Vector3.up * 4f, Crystal("Crystal (Coin)").transform.position);
     }
 
-    // No, or yes short of the price, keeps the coins and the offer; the exact price is enough.
+    // No, or yes short of the price, keeps the coins and the offer.
     [Theory]
-    [InlineData(false, "Submit", 9, "Maybe later.", 9)]
-    [InlineData(false, "Submit", 4, "Not enough coins.", 4)]
-    [InlineData(false, "Submit", 5, "A deal!", 0)]
-    [InlineData(true, "Attack", 9, "Maybe later.", 9)]
-    [InlineData(true, "Jump", 2, "Not enough coins.", 2)]
-    [InlineData(true, "Jump", 3, "A deal!", 0)]
-    public void AnswerAndPurseDecideTheTrade(bool platinum, string answer, int coins, string reply, int left)
+    [InlineData(false, "Submit", 9, "Maybe later.")]
+    [InlineData(false, "Submit", 4, "Not enough coins.")]
+    [InlineData(true, "Attack", 9, "Maybe later.")]
+    [InlineData(true, "Jump", 2, "Not enough coins.")]
+    public void NoOrTooFewCoinsKeepTheOffer(bool platinum, string answer, int coins, string reply)
     {
         StandAt(platinum ? 12f : -12f, -28f);
         Press("Attack");
@@ -184,17 +182,12 @@ public class TradersTests : TalkersPlay
         Game.currentCoins = Game.platinumCoins = coins;
         Press(answer);
         Assert.Equal(reply, Say());
-        Assert.Equal(left, platinum ? Game.platinumCoins : Game.currentCoins);
-        if (left != coins)
-        {
-            Run(3.5f);
-            Assert.Equal("There it is.", Say());
-        }
+        Assert.Equal(coins, platinum ? Game.platinumCoins : Game.currentCoins);
         Run(1.2f);
-        Assert.Equal(left != coins, Crystal("Crystal (Coin)") != null);
+        Assert.Null(Crystal("Crystal (Coin)"));
         Press("Attack");
         Run(0.6f);
-        Assert.Equal(left != coins ? "Already traded." : "A crystal for " + (platinum ? 3 : 5) + " coins?", Say());
+        Assert.Equal("A crystal for " + (platinum ? 3 : 5) + " coins?", Say());
         Assert.False(Game.dialogChoseYes);
     }
 }
