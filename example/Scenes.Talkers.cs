@@ -168,6 +168,12 @@ public static partial class Scenes
     // Hub, z -15 to -70: the coins to pay with lead to the traders.
     static partial void PlaceTalkers(int index)
     {
+        if (index == 1)
+        {
+            // The racer takes Attack wherever the player's dialog flag is set, so it stands in a
+            // level of its own among the talkers, away from the hub's memory game.
+            RaceNpc(new Vector3(10f, 0f, -20f), new Vector3(10f, 1f, -50f), 1, new Vector3(18f, 0f, -26f), new Vector3(18f, 0f, -40f), new Vector3(13f, 0f, -50f));
+        }
         if (index != 0)
         {
             return;
@@ -180,8 +186,5 @@ public static partial class Scenes
         Sign(new Vector3(-24f, 1f, -24f));
         SignArea(new Vector3(24f, 1f, -24f), false);
         SignArea(new Vector3(24f, 1f, -36f), true);
-        // The racer takes Attack wherever the player's dialog flag is set, so it updates last and
-        // the talkers before it answer their own Attack first.
-        RaceNpc(new Vector3(36f, 0f, -20f), new Vector3(36f, 1f, -50f), 1, new Vector3(44f, 0f, -26f), new Vector3(44f, 0f, -40f), new Vector3(39f, 0f, -50f));
     }
 }

@@ -3,14 +3,14 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Talking NPCs, traders, the footrace and signs in the hub, as the start places them. Facing the
-/// hub without its title, Vertical -1 walks toward -z where they stand.
+/// Talking NPCs, traders and signs in the hub and the footrace in level one, as the start places
+/// them. Facing the hub without its title, Vertical -1 walks toward -z where they stand.
 /// </summary>
 public abstract class TalkersPlay : Play
 {
-    protected TalkersPlay()
+    protected TalkersPlay(int scene = 0)
     {
-        Load(0);
+        Load(scene);
     }
 
     protected static T Placed<T>() where T : Component
@@ -196,10 +196,11 @@ public class FootraceTests : TalkersPlay
 {
     NPC_Race racer;
 
-    public FootraceTests()
+    // The racer stands in level one, where the camera faces -z, so Vertical 1 walks toward -z.
+    public FootraceTests() : base(1)
     {
         racer = Placed<NPC_Race>();
-        StandAt(36f, -18f);
+        StandAt(10f, -18f);
         Press("Attack");
         Say();
         Run(0.6f);
@@ -223,7 +224,7 @@ public class FootraceTests : TalkersPlay
         Assert.True(racer.raceStarted);
         Assert.True(goal.GetComponent<MeshRenderer>().enabled);
 
-        Hold("Vertical", -1f, 3.8f);
+        Hold("Vertical", 1f, 3.8f);
         Assert.True(racer.playerWon);
         Run(5f);
         Assert.True(racer.NPCfinishedRace);
@@ -234,8 +235,8 @@ public class FootraceTests : TalkersPlay
         Assert.False(Move.disableControl);
         Assert.False(goal.GetComponent<Collider>().enabled);
 
-        StandAt(36f, -44f);
-        Hold("Vertical", -1f, 0.5f);
+        StandAt(10f, -44f);
+        Hold("Vertical", 1f, 0.5f);
         Press("Attack");
         Run(0.6f);
         Assert.Equal("You beat me already.", Say());
@@ -245,7 +246,7 @@ public class FootraceTests : TalkersPlay
     public void RacerRunsTheWaypointsJumpsAndWinsIfFirst()
     {
         Accept();
-        Vector3[] points = { new Vector3(44f, 0f, -26f), new Vector3(44f, 0f, -40f), new Vector3(39f, 0f, -50f) };
+        Vector3[] points = { new Vector3(18f, 0f, -26f), new Vector3(18f, 0f, -40f), new Vector3(13f, 0f, -50f) };
         int reached = 0;
         Vector3 top = Vector3.zero;
         for (int i = 0; i < 600 && !racer.NPCfinishedRace; i++)
@@ -258,15 +259,15 @@ public class FootraceTests : TalkersPlay
         Assert.Equal(3, reached);
         Assert.True(top.y > 1f && top.z < -40f && top.z > -43f);
         Assert.True(racer.playerLost);
-        Assert.True(Vector3.Distance(racer.transform.position, new Vector3(39f, 0f, -50f)) < 0.6f);
+        Assert.True(Vector3.Distance(racer.transform.position, new Vector3(13f, 0f, -50f)) < 0.6f);
 
-        Hold("Vertical", -1f, 3.8f);
+        Hold("Vertical", 1f, 3.8f);
         Assert.False(racer.playerWon);
         Assert.Equal("Too slow!", Say());
         Run(2f);
         Assert.Null(Crystal("Crystal (Race)"));
-        StandAt(36f, -44f);
-        Hold("Vertical", -1f, 0.5f);
+        StandAt(10f, -44f);
+        Hold("Vertical", 1f, 0.5f);
         Press("Attack");
         Run(0.6f);
         Assert.Equal("I won last time.", Say());
@@ -281,7 +282,7 @@ public class FootraceTests : TalkersPlay
         Run(2f);
         Assert.False(racer.raceStarted);
         Assert.False(Scenes.Get<GameObject>(racer, "racingGoalObject").GetComponent<MeshRenderer>().enabled);
-        Assert.True(Vector3.Distance(new Vector3(36f, 0f, -20f), racer.transform.position) < 0.01f);
+        Assert.True(Vector3.Distance(new Vector3(10f, 0f, -20f), racer.transform.position) < 0.01f);
         Assert.Equal("Press 'Attack' to speak", Prompt);
     }
 }
