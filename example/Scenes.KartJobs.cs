@@ -1,3 +1,4 @@
+using System;
 using System.Globalization;
 using TMPro;
 using UnityEngine;
@@ -26,18 +27,22 @@ public static partial class Scenes
         return go.AddComponent(item);
     }
 
-    // The status line's kart readout: where the kart is, its heading and speed, once it has left its start.
+    // A status line entry that reads the game's state each frame, shown when not empty.
     class KartReadout : TextMeshProUGUI
     {
-        public KartController kart;
+        public Func<string> read;
 
         void Update()
         {
-            Transform t = kart.transform;
-            float speed = kart.GetComponent<Rigidbody>().velocity.magnitude;
-            bool rest = (t.position - kart.startingPosition).magnitude < 0.05f && Quaternion.Angle(t.rotation, kart.startingRotation) < 1f && speed < 0.05f;
-            text = rest ? "" : string.Format(CultureInfo.InvariantCulture, "{0} heading={1:0} speed={2:0.0}", t.position, t.eulerAngles.y, speed);
+            text = read();
         }
+    }
+
+    static void KartReport(string key, Func<string> read)
+    {
+        KartReadout readout = Ui<KartReadout>(key + " Readout", UI.mainCanvas.transform);
+        readout.read = read;
+        Texts[key] = readout;
     }
 
     static partial void PlaceKartJobs(int index)
@@ -54,9 +59,15 @@ public static partial class Scenes
         TrackItem(typeof(SpeedPenatlyItem), new Vector3(7f, 0.5f, 76f));
         TrackItem(typeof(JumpItem), new Vector3(-7.5f, 0.5f, 75f));
         TrackItem(typeof(OilSlickItem), new Vector3(-7.5f, 0.5f, 50f));
-        Panels["Race Crystal"] = Get<GameObject>(SceneManager.GetComponent<SceneManager_One>(), "raceCrystal");
-        KartReadout readout = Ui<KartReadout>("Kart Readout", UI.mainCanvas.transform);
-        readout.kart = kart;
-        Texts["kart"] = readout;
+        // Where the kart is, its heading and speed once it has left its start; the race crystal once it appears.
+        Rigidbody body = kart.GetComponent<Rigidbody>();
+        KartReport("kart", () =>
+        {
+            Transform t = kart.transform;
+            bool rest = (t.position - kart.startingPosition).magnitude < 0.05f && Quaternion.Angle(t.rotation, kart.startingRotation) < 1f && body.velocity.magnitude < 0.05f;
+            return rest ? "" : string.Format(CultureInfo.InvariantCulture, "{0} heading={1:0} speed={2:0.0}", t.position, t.eulerAngles.y, body.velocity.magnitude);
+        });
+        GameObject crystal = Get<GameObject>(SceneManager.GetComponent<SceneManager_One>(), "raceCrystal");
+        KartReport("raceCrystal", () => crystal.activeInHierarchy && crystal.GetComponent<Collider>().enabled ? crystal.transform.position.ToString() : "");
     }
 }

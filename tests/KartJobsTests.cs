@@ -190,8 +190,9 @@ public class KartJobsTests : Play
         Assert.InRange(time, 10f, One.raceTimeToBeat);
         Run(1f);
         Assert.Equal(time, Game.raceTime);
-        Assert.True(Scenes.Panels["Race Crystal"].activeSelf);
-        Assert.Same(Scenes.Panels["Race Crystal"].transform, Scenes.MainCamera.GetComponent<CameraFollow>().target);
+        GameObject crystal = Scenes.Get<GameObject>(One, "raceCrystal");
+        Assert.True(crystal.activeSelf);
+        Assert.Same(crystal.transform, Scenes.MainCamera.GetComponent<CameraFollow>().target);
 
         Run(4.5f);
         Assert.True((Kart.exitTransform.position - Player.transform.position).magnitude < 0.05f);
@@ -294,7 +295,7 @@ public class KartJobsTests : Play
     public void OnlyTheFirstRaceWithinTheTimeEarnsTheCrystal()
     {
         Race(1);
-        GameObject crystal = Scenes.Panels["Race Crystal"];
+        GameObject crystal = Scenes.Get<GameObject>(One, "raceCrystal");
         One.raceTimeToBeat = 0f;
         foreach (bool earns in new[] { false, true, false })
         {
