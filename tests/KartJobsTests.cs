@@ -324,6 +324,7 @@ public class KartJobsTests : Play
     public void KartSteersOnlyWhileRollingAndASpinIgnoresASecond()
     {
         Race();
+        // A track item ignores a body without a kart: the player standing by.
         Scenes.TrackItem(typeof(JumpItem), Player.transform.position);
         Hold("Horizontal", -1f, 1f);
         Assert.InRange(Mathf.DeltaAngle(0f, Heading), -0.1f, 0.1f);
