@@ -168,10 +168,10 @@ public static partial class Scenes
     // Hub, z -15 to -70: the coins to pay with lead to the traders.
     static partial void PlaceTalkers(int index)
     {
-        if (index == 1)
+        if (index == 2)
         {
             // The racer takes Attack wherever the player's dialog flag is set, so it stands in a
-            // level of its own among the talkers, away from the hub's memory game.
+            // level away from the hub's memory game and level one's kart, whose Attack may do nothing.
             RaceNpc(new Vector3(10f, 0f, -20f), new Vector3(10f, 1f, -50f), 1, new Vector3(18f, 0f, -26f), new Vector3(18f, 0f, -40f), new Vector3(13f, 0f, -50f));
         }
         if (index != 0)

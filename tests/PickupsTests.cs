@@ -99,7 +99,7 @@ public class CoinTests : PickupPlay
         Pickup_Coin ahead = null, underCrate = null;
         Level(1, () =>
         {
-            ahead = Scenes.Coin(new Vector3(0f, 0.5f, 32.5f));
+            ahead = Scenes.Coin(GameObject.FindGameObjectWithTag("Kart").transform.position + new Vector3(0f, 0f, 2.5f));
             underCrate = Scenes.Coin(Lane + Vector3.left * 3f);
             GameObject crate = Scenes.Make("Crate", null, Lane + new Vector3(-3f, 3f, 0f));
             crate.AddComponent<BoxCollider>();

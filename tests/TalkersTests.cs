@@ -3,8 +3,8 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Talking NPCs, traders and signs in the hub and the footrace in level one, as the start places
-/// them. Facing the hub without its title, Vertical -1 walks toward -z where they stand.
+/// Talking NPCs, traders and signs in the hub and the footrace in level two, as the start places
+/// them. Facing either without the title, Vertical -1 walks toward -z where they stand.
 /// </summary>
 public abstract class TalkersPlay : Play
 {
@@ -196,8 +196,7 @@ public class FootraceTests : TalkersPlay
 {
     NPC_Race racer;
 
-    // The racer stands in level one, where the camera faces -z, so Vertical 1 walks toward -z.
-    public FootraceTests() : base(1)
+    public FootraceTests() : base(2)
     {
         racer = Placed<NPC_Race>();
         StandAt(10f, -18f);
@@ -224,7 +223,7 @@ public class FootraceTests : TalkersPlay
         Assert.True(racer.raceStarted);
         Assert.True(goal.GetComponent<MeshRenderer>().enabled);
 
-        Hold("Vertical", 1f, 3.8f);
+        Hold("Vertical", -1f, 3.8f);
         Assert.True(racer.playerWon);
         Run(5f);
         Assert.True(racer.NPCfinishedRace);
@@ -236,7 +235,7 @@ public class FootraceTests : TalkersPlay
         Assert.False(goal.GetComponent<Collider>().enabled);
 
         StandAt(10f, -44f);
-        Hold("Vertical", 1f, 0.5f);
+        Hold("Vertical", -1f, 0.5f);
         Press("Attack");
         Run(0.6f);
         Assert.Equal("You beat me already.", Say());
@@ -261,13 +260,13 @@ public class FootraceTests : TalkersPlay
         Assert.True(racer.playerLost);
         Assert.True(Vector3.Distance(racer.transform.position, new Vector3(13f, 0f, -50f)) < 0.6f);
 
-        Hold("Vertical", 1f, 3.8f);
+        Hold("Vertical", -1f, 3.8f);
         Assert.False(racer.playerWon);
         Assert.Equal("Too slow!", Say());
         Run(2f);
         Assert.Null(Crystal("Crystal (Race)"));
         StandAt(10f, -44f);
-        Hold("Vertical", 1f, 0.5f);
+        Hold("Vertical", -1f, 0.5f);
         Press("Attack");
         Run(0.6f);
         Assert.Equal("I won last time.", Say());
