@@ -9,7 +9,8 @@ using UnityEngine.SceneManagement;
 /// The engine host: loads the scene named on the command line (default 0, the hub), then plays it
 /// from commands on standard input and prints one status line after each.
 ///   ACTION                        press a Rewired action for one frame (Jump, Attack, Submit, ...)
-///   ACTION=VALUE [...] SECONDS    hold action values for that long (Horizontal=1 Glide=1 0.5)
+///   ACTION=VALUE [...] SECONDS    hold action values for that long (Horizontal=1 Glide=1 0.5); a bare
+///                                 ACTION among them is pressed once meanwhile (Glide=1 Attack 0.5)
 ///   wait SECONDS                  run with no input
 ///   key KEYCODE                   press a keyboard key for one frame (F8, Q, Space, ...)
 ///   controller TYPE               make Keyboard or Joystick the last active controller
@@ -74,14 +75,29 @@ public static class Program
         }
         else
         {
-            List<string> held = new List<string>();
+            List<string> held = new List<string>(), pressed = new List<string>();
             for (int i = 0; i < words.Length - 1; i++)
             {
                 string[] pair = words[i].Split('=');
+                if (pair.Length == 1)
+                {
+                    pressed.Add(pair[0]);
+                    continue;
+                }
                 Host.SetAction(pair[0], Number(pair[1]));
                 held.Add(pair[0]);
             }
-            Host.Run(Number(words[words.Length - 1]));
+            float seconds = Number(words[words.Length - 1]);
+            if (pressed.Count > 0)
+            {
+                // A bare action is pressed for one frame once the held values have acted for one.
+                Host.Step();
+                pressed.ForEach(action => Host.SetAction(action, 1f));
+                Host.Step();
+                pressed.ForEach(action => Host.SetAction(action, 0f));
+                seconds -= 2 / 60f;
+            }
+            Host.Run(seconds);
             held.ForEach(action => Host.SetAction(action, 0f));
             Host.Step();
         }
