@@ -27,12 +27,12 @@ public static partial class Scenes
         return go;
     }
 
-    public static EnemyAI Enemy(Vector3 position, bool immune = false)
+    public static GameObject Enemy(Vector3 position, bool immune = false)
     {
         EnemyAI enemy = Body(immune ? "Immune Enemy" : "Enemy", position, "Enemy", 3).AddComponent<EnemyAI>();
         enemy.immuneToBounceAttack = immune;
         Set(enemy, "bounceSound", Clip("Bounce", 0.3f));
-        return enemy;
+        return enemy.gameObject;
     }
 
     public static Hazard Hazard(Vector3 position, Vector3 size)
@@ -46,7 +46,8 @@ public static partial class Scenes
     {
         GameObject block = Wall(position, new Vector3(3f, 0.5f, 3f), "Falling Block");
         block.AddComponent<MeshRenderer>();
-        block.AddComponent<Rigidbody>();
+        // Falls level: the stand-in's contacts do not stop a spin, so a tipped block would tumble on.
+        block.AddComponent<Rigidbody>().constraints = RigidbodyConstraints.FreezeRotation;
         BoxCollider top = Make("Falling Block Top", block.transform, new Vector3(0f, 0.4f, 0f)).AddComponent<BoxCollider>();
         top.size = new Vector3(2.8f, 0.5f, 2.8f);
         top.isTrigger = true;
@@ -104,14 +105,16 @@ public static partial class Scenes
         Pad(new Vector3(72f, 0.5f, 10f), new Vector3(78f, 1f, 10f), true);
         Pad(new Vector3(88f, 0.5f, 10f), new Vector3(88f, 1f, 4f), false);
 
-        // Damage row, z = -10: knock the enemies and push the bodies east into the pits.
-        Hazard(new Vector3(30f, 0.5f, -10f), new Vector3(1f, 1f, 3f));
-        Trigger<Killzone>("Killzone", new Vector3(44f, 0.5f, -10f), new Vector3(4f, 1f, 8f));
-        Enemy(new Vector3(40.5f, 0.5f, -12f));
-        Body("Snowball", new Vector3(40.5f, 0.5f, -8f)).AddComponent<SnowmanBase>();
-        Trigger<QuickSand>("QuickSand", new Vector3(60f, 0.5f, -10f), new Vector3(4f, 1f, 8f));
-        Enemy(new Vector3(56.5f, 0.5f, -12f));
-        Body("Barrel", new Vector3(56.5f, 0.5f, -8f));
+        // Damage row, z = -10: from the free row, knock the enemies and push the bodies south into the pits.
+        Hazard(new Vector3(30f, 0.5f, -10f), new Vector3(1f, 1f, 2f));
+        Trigger<Killzone>("Killzone", new Vector3(44f, 0.5f, -12.25f), new Vector3(6f, 1f, 5.5f));
+        Enemy(new Vector3(42.5f, 0.5f, -8f));
+        GameObject snowball = Body("Snowball", new Vector3(45.5f, 1f, -8.4f));
+        snowball.transform.localScale = Vector3.one * 2f;
+        snowball.AddComponent<SnowmanBase>();
+        Trigger<QuickSand>("QuickSand", new Vector3(60f, 0.5f, -12.25f), new Vector3(6f, 1f, 5.5f));
+        Enemy(new Vector3(58.5f, 0.5f, -8f));
+        Body("Barrel", new Vector3(61.5f, 1f, -8.4f)).transform.localScale = Vector3.one * 2f;
         FallingBlock(new Vector3(74f, 2.25f, -10f));
         Panels["Invincible"] = Get<GameObject>(Player.GetComponent<PlayerMove>(), "invincibilityBox");
     }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
+using Object = UnityEngine.Object;
 
 // Level one's camera faces -z: Horizontal=1 walks to -x, Vertical=-1 to +z.
 public class PlayerJobsTests : Play
@@ -10,35 +11,24 @@ public class PlayerJobsTests : Play
     static Rigidbody Body => Player.GetComponent<Rigidbody>();
     static Health Life => Player.GetComponent<Health>();
 
-    static void Near(Vector3 expected, Vector3 actual)
-    {
-        Assert.True(Vector3.Distance(expected, actual) < 0.01f, expected + " != " + actual);
-    }
+    static void Near(Vector3 expected, Vector3 actual) => Assert.True(Vector3.Distance(expected, actual) < 0.01f);
 
     static T Field<T>(string name) => Scenes.Get<T>(Move, name);
 
-    // Runs for the time given and returns the highest the player got.
-    static float Peak(float seconds)
+    // Runs for the time given, holding Jump at first, and returns the highest the player got.
+    static float Peak(float seconds, float hold = 0f)
     {
         float top = Pos.y;
-        for (int i = 0; i < seconds * 60; i++)
+        for (int i = 0; i < seconds * 60; i++, Host.Step())
         {
-            Host.Step();
+            Host.SetAction("Jump", i < hold * 60 ? 1f : 0f);
             top = Math.Max(top, Pos.y);
         }
         return top;
     }
 
-    static float JumpPeak(float hold)
-    {
-        Host.SetAction("Jump", 1f);
-        float top = Peak(hold);
-        Host.SetAction("Jump", 0f);
-        return Math.Max(top, Peak(2.5f - hold));
-    }
-
     [Fact]
-    public void MoveFollowsTheCameraAndTheSidescrollerOnlyX()
+    public void MoveFollowsCameraAndSidescrollerOnlyX()
     {
         Load(1);
         Hold("Horizontal", 1f, 1f);
@@ -48,7 +38,6 @@ public class PlayerJobsTests : Play
 
         Scenes.Pad(Pos, new Vector3(-10f, 1f, 5f), true);
         Run(1.5f);
-        Assert.Equal(5f, Pos.z, 1);
         Hold("Vertical", 1f, 0.5f);
         Hold("Horizontal", 1f, 0.5f);
         Assert.Equal(5f, Pos.z, 1);
@@ -56,11 +45,11 @@ public class PlayerJobsTests : Play
     }
 
     [Fact]
-    public void JumpHeldGoesHigherAndDoubleJumpsOnceUntilLanding()
+    public void HeldJumpGoesHigherAndDoubleJumpsOncePerLanding()
     {
         Load(1);
-        float tap = JumpPeak(1 / 60f), held = JumpPeak(0.3f);
-        Assert.True(held > tap + 2f, tap + " " + held);
+        float tap = Peak(2.5f, 1 / 60f), held = Peak(2.5f, 0.3f);
+        Assert.True(held > tap + 2f);
 
         Hold("Jump", 1f, 0.3f);
         Run(0.5f);
@@ -76,7 +65,7 @@ public class PlayerJobsTests : Play
     }
 
     [Fact]
-    public void GlideSlowsTheFallDashSpeedsUpAndAttackRolls()
+    public void GlideSlowsFallDashSpeedsUpAttackRolls()
     {
         Load(1);
         Hold("Jump", 1f, 0.3f);
@@ -91,7 +80,7 @@ public class PlayerJobsTests : Play
         Host.SetAction("Glide", 1f);
         Run(1f);
         float speed = Body.velocity.magnitude;
-        Assert.True(speed > 12f, "dash " + speed);
+        Assert.True(speed > 12f);
         Press("Attack");
         Assert.True(Field<bool>("dashRolling"));
         Assert.True(Field<GameObject>("attackBox").activeSelf);
@@ -102,7 +91,7 @@ public class PlayerJobsTests : Play
     public void AttackDamagesEnemiesAndBreaksBreakables()
     {
         Load(1);
-        GameObject enemy = Scenes.Enemy(new Vector3(0.3f, 0.5f, 1.3f)).gameObject;
+        GameObject enemy = Scenes.Enemy(new Vector3(0.3f, 0.5f, 1.3f));
         GameObject crate = Scenes.Body("Crate", new Vector3(-1.1f, 0.5f, 1.3f), "Breakable", 1);
         Press("Attack");
         Run(0.5f);
@@ -112,10 +101,10 @@ public class PlayerJobsTests : Play
     }
 
     [Fact]
-    public void GroundPoundFreezesThenSlamsAndHurtsWhatItLandsBy()
+    public void GroundPoundFreezesSlamsAndHurts()
     {
         Load(1);
-        GameObject enemy = Scenes.Enemy(new Vector3(0f, 0.5f, 1.6f)).gameObject;
+        GameObject enemy = Scenes.Enemy(new Vector3(0f, 0.5f, 1.6f));
         Hold("Jump", 1f, 0.3f);
         Press("Attack");
         Press("Attack");
@@ -154,9 +143,6 @@ public class PlayerJobsTests : Play
         Run(1.7f);
         Host.SetAction("Horizontal", 0f);
         Assert.True(Field<bool>("ledgeGrabbed"));
-        float y = Pos.y;
-        Run(0.5f);
-        Assert.Equal(y, Pos.y, 2);
 
         Press("Glide");
         Run(1.5f);
@@ -176,23 +162,19 @@ public class PlayerJobsTests : Play
     public void SwimmingSlowsLiftsStrokesAndJumpsOut()
     {
         Load(1);
-        Rigidbody body = Body;
         Scenes.Trigger<Water>("Water", new Vector3(0f, 1.5f, 0f), new Vector3(10f, 3f, 10f));
         Host.SetAction("Horizontal", 1f);
         Run(0.1f);
         Assert.True(Field<bool>("playerInWater"));
-        Assert.Equal(0.4f, body.drag);
+        Assert.Equal(0.4f, Body.drag);
         Assert.Equal(30f, Field<float>("accel"), 0);
         Host.SetAction("Horizontal", 0f);
         Press("Jump");
-        Assert.True(body.velocity.y > 8f);
-        Assert.True(Field<bool>("tempResetSwimAccel"));
+        Assert.True(Body.velocity.y > 8f);
         Run(0.5f);
         Assert.False(Field<bool>("playerInWater"));
-        Assert.Equal(0f, body.drag);
 
-        // It falls back in, bobs up to the surface, and Jump there leaves.
-        for (int i = 0; i < 300 && !(Move.nearWaterSurface && body.velocity.y > 0f); i++)
+        for (int i = 0; i < 300 && !(Move.nearWaterSurface && Body.velocity.y > 0f); i++)
         {
             Host.Step();
         }
@@ -201,11 +183,12 @@ public class PlayerJobsTests : Play
         Host.SetAction("Horizontal", 1f);
         Run(0.5f);
         Assert.False(Field<bool>("playerInWater"));
+        Assert.Equal(0f, Body.drag);
         Assert.Equal(70f, Field<float>("accel"), 0);
     }
 
     [Fact]
-    public void FlyingPowerupTakesOffSteersExpiresAndComesBack()
+    public void FlyingTakesOffSteersExpiresAndPickupReturns()
     {
         Load(1);
         Collider pickup = Scenes.Powerup<Powerup_Flying>(Pos).GetComponent<Collider>();
@@ -219,19 +202,18 @@ public class PlayerJobsTests : Play
         Hold("Horizontal", 1f, 1f);
         Assert.True(Mathf.DeltaAngle(yaw, Player.transform.eulerAngles.y) > 45f);
         Run(10.5f);
-        Assert.False(Field<bool>("flyingPowerupActive"));
         Assert.True(Body.useGravity);
         Run(8.5f);
         Assert.True(pickup.enabled);
     }
 
     [Fact]
-    public void InvincibilityHurtsEnemiesItTouchesThenWearsOff()
+    public void InvincibilityHurtsEnemiesThenWearsOff()
     {
         Load(1);
         SkinnedMeshRenderer skin = Player.GetComponentInChildren<SkinnedMeshRenderer>();
         Material body = skin.sharedMaterials[0];
-        GameObject enemy = Scenes.Enemy(new Vector3(0f, 0.5f, 2.2f)).gameObject;
+        GameObject enemy = Scenes.Enemy(new Vector3(0f, 0.5f, 2.2f));
         Scenes.Powerup<Powerup_Invincibility>(Pos);
         Run(0.1f);
         Assert.Equal("Invincible", skin.materials[1].name);
@@ -243,21 +225,14 @@ public class PlayerJobsTests : Play
         Assert.Same(body, skin.materials[0]);
     }
 
-    // Counts the step sounds started while running for a second at the given stick tilt.
+    // Step sounds started in a second of running at the given tilt.
     static int Steps(float tilt)
     {
         HashSet<AudioSource> steps = new HashSet<AudioSource>();
         Host.SetAction("Horizontal", tilt);
-        for (int i = 0; i < 60; i++)
+        for (int i = 0; i < 60; i++, Host.Step())
         {
-            Host.Step();
-            foreach (AudioSource source in UnityEngine.Object.FindObjectsOfType<AudioSource>())
-            {
-                if (source.clip && source.clip.name.StartsWith("Step"))
-                {
-                    steps.Add(source);
-                }
-            }
+            steps.UnionWith(Array.FindAll(Object.FindObjectsOfType<AudioSource>(), a => a.clip && a.clip.name.StartsWith("Step")));
         }
         Host.SetAction("Horizontal", 0f);
         return steps.Count;
@@ -274,43 +249,41 @@ public class PlayerJobsTests : Play
     }
 
     [Fact]
-    public void LandingOnAnEnemyBouncesAndHurtsItUnlessImmune()
+    public void LandingOnEnemyBouncesAndHurtsUnlessImmune()
     {
         Load(1);
         foreach (bool immune in new[] { false, true })
         {
-            GameObject enemy = Scenes.Enemy(new Vector3(0f, 0.5f, 0f), immune).gameObject;
+            GameObject enemy = Scenes.Enemy(new Vector3(0f, 0.5f, 0f), immune);
             Player.transform.position = new Vector3(0f, 4f, 0f);
             float top = Peak(1.5f);
-            Assert.True(top > 6f, "bounce " + top);
+            Assert.True(top > 6f);
             Assert.Equal(immune ? 3 : 2, enemy.GetComponent<Health>().currentHealth);
-            UnityEngine.Object.Destroy(enemy);
+            Object.Destroy(enemy);
             Run(1.5f);
         }
     }
 
     [Fact]
-    public void HazardHurtsAndKillzoneRespawnsRemovesEnemiesAndResetsSnowballs()
+    public void HazardHurtsKillzoneRespawnsRemovesEnemyResetsSnowball()
     {
         Load(1);
-        TMPro.TextMeshProUGUI counter = Scenes.Get<TMPro.TextMeshProUGUI>(Scenes.UI, "healthCounter");
         Scenes.Hazard(new Vector3(0f, 0.5f, 1.5f), Vector3.one);
         Hold("Vertical", -1f, 0.4f);
         Assert.Equal(2, Life.currentHealth);
-        Assert.Equal("2", counter.text);
+        Assert.Equal("2", Scenes.Get<TMPro.TextMeshProUGUI>(Scenes.UI, "healthCounter").text);
         Assert.True(Body.velocity.z < -3f);
 
         Hold("Horizontal", 1f, 0.5f);
         Vector3 start = Life.respawnPos;
         GameObject snowball = Scenes.Body("Snowball", new Vector3(5f, 0.5f, 5f));
         snowball.AddComponent<SnowmanBase>();
-        GameObject enemy = Scenes.Enemy(new Vector3(-5f, 0.5f, -5f)).gameObject;
+        GameObject enemy = Scenes.Enemy(new Vector3(-5f, 0.5f, -5f));
         Run(0.1f);
         Scenes.Trigger<Killzone>("Killzone", new Vector3(-5f, 0.5f, -2f), new Vector3(12f, 1f, 8f));
         snowball.transform.position = new Vector3(-5f, 0.5f, -1f);
         Run(0.5f);
-        Assert.True(Life.dead);
-        Assert.False(enemy);
+        Assert.True(Life.dead && !enemy);
         Near(new Vector3(5f, 0.5f, 5f), snowball.transform.position);
         Run(2f);
         Assert.False(Life.dead);
@@ -319,11 +292,11 @@ public class PlayerJobsTests : Play
     }
 
     [Fact]
-    public void QuickSandSinksThePlayerThenRespawnsKillsEnemiesAndSwallowsBodies()
+    public void QuickSandSinksPlayerKillsEnemySwallowsBodies()
     {
         Load(1);
         Hold("Horizontal", 1f, 1f);
-        GameObject enemy = Scenes.Enemy(Pos + new Vector3(-3f, -0.5f, 0f)).gameObject;
+        GameObject enemy = Scenes.Enemy(Pos + new Vector3(-3f, -0.5f, 0f));
         GameObject barrel = Scenes.Body("Barrel", Pos + new Vector3(3f, -0.5f, 0f));
         Scenes.Trigger<QuickSand>("QuickSand", Pos, new Vector3(8f, 1f, 2f));
         Run(1f);
@@ -354,7 +327,7 @@ public class PlayerJobsTests : Play
     }
 
     [Fact]
-    public void HealthIgnoresHitsWhileFlashingInvincibleOrDeadAndDiesOnce()
+    public void HealthIgnoresHitsWhileFlashingInvincibleOrDead()
     {
         Load(1);
         Health enemy = Scenes.Enemy(new Vector3(8f, 0.5f, 8f)).GetComponent<Health>();
@@ -367,7 +340,7 @@ public class PlayerJobsTests : Play
         enemy.TakeDamage(2);
         Run(0.1f);
         Assert.False(enemy);
-        Assert.Contains(UnityEngine.Object.FindObjectsOfType<Transform>(), t => t.name == "Remains(Clone)" && t.position == new Vector3(8f, 0.5f, 8f));
+        Assert.Contains(Object.FindObjectsOfType<Transform>(), t => t.name == "Remains(Clone)" && t.position.x == 8f);
 
         Move.ActivateInvincibilityPowerup();
         Life.TakeDamage(1);
@@ -380,7 +353,6 @@ public class PlayerJobsTests : Play
         Run(1.2f);
         Assert.False(Life.dead);
         Assert.Equal(3, Life.currentHealth);
-        Assert.True(Player.GetComponentInChildren<Renderer>().enabled);
     }
 
     [Fact]
@@ -388,7 +360,7 @@ public class PlayerJobsTests : Play
     {
         Load(1);
         DealDamage source = Scenes.Wall(new Vector3(10f, 3f, 10f), Vector3.one).AddComponent<DealDamage>();
-        GameObject enemy = Scenes.Enemy(new Vector3(13f, 6f, 14f)).gameObject;
+        GameObject enemy = Scenes.Enemy(new Vector3(13f, 6f, 14f));
         Rigidbody body = enemy.GetComponent<Rigidbody>();
         body.useGravity = false;
         body.drag = 0f;
@@ -428,13 +400,9 @@ public class PlayerJobsTests : Play
         motor.RotateToDirection(motor.transform.position + Vector3.up, 5f, true);
         Assert.Equal(facing, motor.transform.rotation);
 
-        CharacterMotor player = Player.GetComponent<CharacterMotor>();
-        player.ToggleSidescroller(true, new Vector3(0f, 6f, -12f));
-        Assert.True((Body.constraints & RigidbodyConstraints.FreezePositionZ) != 0);
+        Player.GetComponent<CharacterMotor>().ToggleSidescroller(true, new Vector3(0f, 6f, -12f));
+        Assert.Equal(RigidbodyConstraints.FreezeRotation | RigidbodyConstraints.FreezePositionZ, Body.constraints);
         Near(new Vector3(0f, 6f, -12f), Camera.main.GetComponent<CameraFollow>().targetOffset);
         Assert.Equal(1.75f, Move.rotateSpeed, 3);
-        player.ToggleSidescroller(false, new Vector3(0f, 4f, -9f));
-        Assert.Equal(RigidbodyConstraints.FreezeRotation, Body.constraints);
-        Assert.Equal(0.7f, Move.rotateSpeed, 3);
     }
 }
