@@ -105,7 +105,8 @@ public static partial class Scenes
         Pad(new Vector3(72f, 0.5f, 10f), new Vector3(78f, 1f, 10f), true);
         Pad(new Vector3(88f, 0.5f, 10f), new Vector3(88f, 1f, 4f), false);
 
-        // Damage row, z = -10: from the free row, knock the enemies and push the bodies south into the pits.
+        // Damage row, z = -10: from the free row z = -4, knock the enemies and push the bodies south
+        // into the pits.
         Hazard(new Vector3(30f, 0.5f, -10f), new Vector3(1f, 1f, 2f));
         Trigger<Killzone>("Killzone", new Vector3(44f, 0.5f, -12.25f), new Vector3(6f, 1f, 5.5f));
         Enemy(new Vector3(42.5f, 0.5f, -8f));
