@@ -368,7 +368,7 @@ namespace UnityEngine
             }
             Vector3 normal = Vector3.zero;
             normal[axis] = Mathf.Sign(push);
-            Vector3 move = normal * (rb && !rb.isKinematic ? push * 0.5f : push);
+            Vector3 move = normal * Mathf.Abs(rb && !rb.isKinematic ? push * 0.5f : push);
             ra.transform.position += move;
             ba.center += move;
             if (Vector3.Dot(ra.velocity, normal) < 0f)

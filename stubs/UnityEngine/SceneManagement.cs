@@ -1,10 +1,13 @@
 // Stand-in for the engine's scene loading (UnityEngine.SceneManagement): build indexes, loads and sceneLoaded.
 using System;
+using System.Collections.Generic;
 
 namespace UnityEngine
 {
     public class AsyncOperation : YieldInstruction
     {
+        // Loads started this frame: they activate at its end unless activation was held back.
+        internal static readonly List<AsyncOperation> started = new List<AsyncOperation>();
         internal int sceneIndex;
         internal bool loaded;
         bool activate = true;
@@ -31,6 +34,15 @@ namespace UnityEngine
         public float progress
         {
             get { return isDone ? 1f : 0.9f; }
+        }
+
+        internal static void HostEndFrame()
+        {
+            foreach (AsyncOperation operation in started.ToArray())
+            {
+                operation.allowSceneActivation = operation.activate;
+            }
+            started.Clear();
         }
     }
 }
@@ -68,7 +80,7 @@ namespace UnityEngine.SceneManagement
         public static AsyncOperation LoadSceneAsync(int sceneBuildIndex)
         {
             AsyncOperation operation = new AsyncOperation { sceneIndex = sceneBuildIndex };
-            operation.allowSceneActivation = true;
+            AsyncOperation.started.Add(operation);
             return operation;
         }
 
@@ -76,6 +88,7 @@ namespace UnityEngine.SceneManagement
         {
             sceneLoaded = null;
             active = default(Scene);
+            AsyncOperation.started.Clear();
         }
 
         // Unloads everything not kept, then lets the host build the new scene; its objects wake once built.
