@@ -3,24 +3,15 @@ using System.Globalization;
 using TMPro;
 using UnityEngine;
 
-/// <summary>
-/// Puzzles and travel: lights out and the snowman (level two), the sphinx paws, teleports, moving
-/// platform, launcher, goal and ambient light zones (level three), the memory game and the portals
-/// (hub), and layer culling on every main camera.
-/// </summary>
+// Puzzles and travel: lights out, snowman (level two); sphinx paws, teleports, platform, launcher,
+// goal, ambient light (level three); memory game, portals (hub); layer culling on every camera.
 public static partial class Scenes
 {
-    // Built inactive and woken once its fields are set, in a live scene as in a loading one.
-    static GameObject Asleep(string name, Vector3 position, Vector3 size, bool trigger = true)
+    // For scripts whose Awake reads their fields: built inactive, woken once the fields are set.
+    static GameObject Asleep(string name, Vector3 position, Vector3 size)
     {
-        GameObject go = Make(name, null, position);
+        GameObject go = Trigger<MeshRenderer>(name, position, size).gameObject;
         go.SetActive(false);
-        if (size != Vector3.zero)
-        {
-            BoxCollider box = go.AddComponent<BoxCollider>();
-            box.size = size;
-            box.isTrigger = trigger;
-        }
         return go;
     }
 
@@ -37,9 +28,8 @@ public static partial class Scenes
         Material on = Material("Lit"), off = Material("Unlit");
         for (int i = 0; i < lit.Length; i++)
         {
-            GameObject go = Asleep("Lights Out " + i, first + step * i, new Vector3(2f, 0.5f, 2f));
-            go.AddComponent<MeshRenderer>().material = off;
-            buttons[i] = go.AddComponent<ButtonPress_LightsOut>();
+            buttons[i] = Trigger<ButtonPress_LightsOut>("Lights Out " + i, first + step * i, new Vector3(2f, 0.5f, 2f));
+            buttons[i].gameObject.AddComponent<MeshRenderer>().material = off;
             buttons[i].lit = lit[i];
             Set(buttons[i], "litMaterial", on);
             Set(buttons[i], "unlitMaterial", off);
@@ -49,40 +39,34 @@ public static partial class Scenes
             Set(buttons[i], "linkedButtons", Array.FindAll(buttons, b => Math.Abs(Array.IndexOf(buttons, b) - i) == 1));
         }
         Set(SceneManager.GetComponent<SceneManager_Two>(), "lightsOutButtons", buttons);
-        Array.ForEach(buttons, b => Wake(b));
         return buttons;
-    }
-
-    public static LightsOutReset LightsReset(Vector3 position)
-    {
-        return Wake(Asleep("Lights Out Reset", position, new Vector3(3f, 3f, 3f)).AddComponent<LightsOutReset>());
     }
 
     public static SnowmanBase Snowball(Vector3 position)
     {
-        GameObject go = Asleep("Snowball", position, Vector3.zero);
+        GameObject go = Make("Snowball", null, position);
         go.AddComponent<SphereCollider>().radius = 0.75f;
         go.AddComponent<Rigidbody>().constraints = RigidbodyConstraints.FreezeRotation;
-        return Wake(go.AddComponent<SnowmanBase>());
+        return go.AddComponent<SnowmanBase>();
     }
 
     // The base tweens to `position`, the head and arms drop onto it from above.
     public static SnowmanBaseTrigger SnowmanSpot(Vector3 trigger, Vector3 position)
     {
-        SnowmanBaseTrigger spot = Asleep("Snowman Base Trigger", trigger, new Vector3(2f, 2f, 2f)).AddComponent<SnowmanBaseTrigger>();
+        SnowmanBaseTrigger spot = Trigger<SnowmanBaseTrigger>("Snowman Base Trigger", trigger, new Vector3(2f, 2f, 2f));
         Set(spot, "pieces", Make("Snowman Pieces", null, position + new Vector3(0f, 12f, 0f)));
         Set(spot, "baseTransform", Make("Snowman Base", null, position).transform);
         Set(spot, "builtPosition", Make("Snowman Built", null, position + new Vector3(0f, 1.5f, 0f)).transform);
-        return Wake(spot);
+        return spot;
     }
 
     // A breakable paw of the sphinx: breaking it spawns a SphinxPaw, which counts it.
     public static Health SphinxPawStone(Vector3 position, int health)
     {
-        GameObject go = Asleep("Sphinx Paw Stone", position, new Vector3(2f, 1f, 2f), false);
+        GameObject go = Asleep("Sphinx Paw Stone", position, new Vector3(2f, 1f, 2f));
+        go.GetComponent<Collider>().isTrigger = false;
         go.tag = "Breakable";
         go.AddComponent<Rigidbody>().isKinematic = true;
-        go.AddComponent<MeshRenderer>();
         Health stone = go.AddComponent<Health>();
         stone.originalHealth = health;
         GameObject paw = Host.Prefab("Sphinx Paw");
@@ -98,11 +82,11 @@ public static partial class Scenes
         go.AddComponent<DealDamage>();
         FireSaysController game = go.AddComponent<FireSaysController>();
         Set(game, "totalSequences", rounds);
-        Set(game, "failedSound", Clip("Memory Failed"));
-        Set(game, "completedSound", Clip("Memory Completed"));
         Set(game, "filledCrystalMat", Material("Filled Crystal"));
-        Set(game, "filledCrystalSound", Clip("Crystal Placed"));
-        Set(game, "allFilledCrystalSound", Clip("Crystals Filled"));
+        foreach (string sound in new[] { "failedSound", "completedSound", "filledCrystalSound", "allFilledCrystalSound" })
+        {
+            Set(game, sound, Clip(sound));
+        }
         Transform cam = Make("Memory Camera", null, center + new Vector3(0f, 12f, -10f)).transform;
         cam.LookAt(center);
         Set(game, "gameCamLocation", cam);
@@ -118,11 +102,8 @@ public static partial class Scenes
         Material lit = Material("Fire Lit");
         for (int i = 0; i < 4; i++)
         {
-            GameObject b = Make("Memory Button " + i, null, center + new Vector3(i % 2 == 0 ? -3f : 3f, 0f, i < 2 ? -3f : 3f));
-            BoxCollider box = b.AddComponent<BoxCollider>();
-            box.size = new Vector3(2f, 0.5f, 2f);
-            box.isTrigger = true;
-            b.AddComponent<MeshRenderer>().material = Material("Fire Unlit");
+            GameObject b = Trigger<MeshRenderer>("Memory Button " + i, center + new Vector3(i % 2 * 6f - 3f, 0f, i / 2 * 6f - 3f), new Vector3(2f, 0.5f, 2f)).gameObject;
+            b.GetComponent<Renderer>().material = Material("Fire Unlit");
             b.AddComponent<Animator>();
             buttons[i] = b.AddComponent<FireSaysButton>();
             Set(buttons[i], "buttonNumber", i);
@@ -136,12 +117,12 @@ public static partial class Scenes
 
     public static PortalEnter_Level Portal(Vector3 position, int scene)
     {
-        PortalEnter_Level portal = Asleep("Portal " + scene, position, new Vector3(2f, 3f, 2f)).AddComponent<PortalEnter_Level>();
+        PortalEnter_Level portal = Trigger<PortalEnter_Level>("Portal " + scene, position, new Vector3(2f, 3f, 2f));
         Set(portal, "sceneToLoad", scene);
         Set(portal, "enterSound", Clip("Portal"));
         portal.cameraLocation = Make("Portal Camera", null, position + new Vector3(6f, 3f, 0f)).transform;
         portal.cameraLocation.LookAt(position);
-        return Wake(portal);
+        return portal;
     }
 
     public static TeleportInsideScene Teleport(Vector3 position, Vector3 destination, bool sidescroller, float ambient)
@@ -158,7 +139,6 @@ public static partial class Scenes
     {
         GameObject go = Asleep("Moving Platform", from, new Vector3(3f, 1f, 3f));
         go.GetComponent<BoxCollider>().center = new Vector3(0f, 0.5f, 0f);
-        go.AddComponent<MeshRenderer>();
         PlatformTransport platform = go.AddComponent<PlatformTransport>();
         Set(platform, "isFinalPlatform", final);
         Set(platform, "switchToSidescroller", sidescroller);
@@ -174,32 +154,30 @@ public static partial class Scenes
 
     public static PropelToIsland Launcher(Vector3 position, Vector3 target)
     {
-        PropelToIsland launcher = Asleep("Launcher", position, new Vector3(2f, 3f, 2f)).AddComponent<PropelToIsland>();
+        PropelToIsland launcher = Trigger<PropelToIsland>("Launcher", position, new Vector3(2f, 3f, 2f));
         Set(launcher, "fireLocation", Make("Island", null, target).transform);
-        return Wake(launcher);
+        return launcher;
     }
 
     public static Goal GoalZone(Vector3 position, int next, float delay, float lift)
     {
-        GameObject go = Asleep("Goal", position, Vector3.zero);
-        CapsuleCollider capsule = go.AddComponent<CapsuleCollider>();
+        CapsuleCollider capsule = Make("Goal", null, position).AddComponent<CapsuleCollider>();
         capsule.radius = 1.5f;
         capsule.height = 12f;
-        Goal goal = go.AddComponent<Goal>();
+        Goal goal = capsule.gameObject.AddComponent<Goal>();
         goal.nextLevelIndex = next;
         goal.loadDelay = delay;
         goal.lift = lift;
-        return Wake(goal);
+        return goal;
     }
 
     // Dims to `intensity` on entering, back to 1 on leaving.
     public static SetAmbientLight AmbientZone(Vector3 position, Vector3 size, float intensity)
     {
-        GameObject go = Asleep("Ambient Light Zone", position, size);
-        SetAmbientLight enter = go.AddComponent<SetAmbientLight>();
+        SetAmbientLight enter = Trigger<SetAmbientLight>("Ambient Light Zone", position, size);
         Set(enter, "ambientIntensity", intensity);
-        go.AddComponent<SetAmbientLight>().trigger = SetAmbientLight.triggerType.Exit;
-        return Wake(enter);
+        enter.gameObject.AddComponent<SetAmbientLight>().trigger = SetAmbientLight.triggerType.Exit;
+        return enter;
     }
 
     static partial void PlacePuzzles(int index)
@@ -208,12 +186,11 @@ public static partial class Scenes
         if (index == 0)
         {
             // Each level's portal, with the hub's exit from that level just in front of it.
-            SceneManager_Hub hub = SceneManager.GetComponent<SceneManager_Hub>();
             string[] exits = { "sceneOneTransform", "sceneTwoTransform", "sceneThreeTransform" };
             for (int i = 0; i < 3; i++)
             {
                 Portal(new Vector3(-25f, 1f, 8f * i - 8f), i + 1);
-                Transform exit = Get<Transform>(hub, exits[i]);
+                Transform exit = Get<Transform>(SceneManager.GetComponent<SceneManager_Hub>(), exits[i]);
                 exit.position = new Vector3(-21f, 1f, 8f * i - 8f);
                 exit.rotation = Quaternion.Euler(0f, 90f, 0f);
             }
@@ -224,7 +201,7 @@ public static partial class Scenes
         {
             ButtonPress_LightsOut[] buttons = LightsOut(new Vector3(12f, 0f, 6f), new Vector3(6f, 0f, 0f), true, false, true);
             Readout.Show("lights", Readout.Lit(buttons, Get<Material>(buttons[0], "litMaterial"), "none"));
-            LightsReset(new Vector3(28f, 1f, -6f));
+            Trigger<LightsOutReset>("Lights Out Reset", new Vector3(28f, 1f, -6f), new Vector3(3f, 3f, 3f));
             Portal(new Vector3(20f, 1f, -14f), 0);
             Snowball(new Vector3(-22f, 0.75f, 4f));
             SnowmanSpot(new Vector3(-27f, 1f, 4f), new Vector3(-30f, 1f, 4f));
@@ -232,20 +209,20 @@ public static partial class Scenes
         }
         else if (index == 3)
         {
-            foreach (Vector3 paw in new[] { new Vector3(-5f, 0.5f, 22f), new Vector3(5f, 0.5f, 22f), new Vector3(-5f, 0.5f, 38f), new Vector3(5f, 0.5f, 38f) })
+            for (int i = 0; i < 4; i++)
             {
-                SphinxPawStone(paw, 2);
+                SphinxPawStone(new Vector3(i % 2 * 10f - 5f, 0.5f, i / 2 * 16f + 22f), 2);
             }
             AmbientZone(new Vector3(30f, 1f, 0f), new Vector3(6f, 4f, 6f), 0.3f);
             Teleport(new Vector3(40f, 1f, -10f), new Vector3(70f, 1f, -30f), true, 0.6f);
             Teleport(new Vector3(80f, 1f, -30f), new Vector3(40f, 1f, -16f), false, 1f);
             Platform(new Vector3(40f, 0f, 10f), new Vector3(70f, 0f, 10f), true, false);
-            Launcher(new Vector3(60f, 1f, 0f), new Vector3(70f, 10f, 0f));
+            Launcher(new Vector3(60f, 1f, 6f), new Vector3(60f, 40f, 30f));
             GoalZone(new Vector3(85f, 1f, 0f), 0, 2f, 11f);
             Portal(new Vector3(88f, 1f, -10f), 0);
             SceneManager_Three three = SceneManager.GetComponent<SceneManager_Three>();
             Readout.Show("paws", () => three.pawsDestroyed + "/" + three.pawsToDestroy);
-            Readout.Show("light", () => RenderSettings.ambientIntensity.ToString("0.00", CultureInfo.InvariantCulture) + " near " + Camera.main.nearClipPlane.ToString("0.###", CultureInfo.InvariantCulture));
+            Readout.Show("light", () => string.Format(CultureInfo.InvariantCulture, "{0:0.00} near {1}", RenderSettings.ambientIntensity, Camera.main.nearClipPlane));
         }
     }
 }

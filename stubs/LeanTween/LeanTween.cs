@@ -16,7 +16,8 @@ public enum LeanTweenType
 public class LTDescr
 {
     internal GameObject target;
-    internal float time, passed;
+    internal float time;
+    internal double passed;
     internal LeanTweenType ease;
     internal Action<float> write;
 
@@ -161,7 +162,7 @@ public static class LeanTween
             {
                 tweens.Remove(tween);
             }
-            tween.write(done ? 1 : tween.Eased(tween.passed / tween.time));
+            tween.write(done ? 1 : tween.Eased((float)(tween.passed / tween.time)));
         }
     }
 
