@@ -8,14 +8,14 @@ using UnityEngine;
 public static partial class Scenes
 {
     // For scripts whose Awake reads their fields: built inactive, woken once the fields are set.
-    static GameObject Asleep(string name, Vector3 position, Vector3 size)
+    static GameObject Dormant(string name, Vector3 position, Vector3 size)
     {
         GameObject go = Trigger<MeshRenderer>(name, position, size).gameObject;
         go.SetActive(false);
         return go;
     }
 
-    static T Wake<T>(T component) where T : Component
+    static T Rouse<T>(T component) where T : Component
     {
         component.gameObject.SetActive(true);
         return component;
@@ -63,7 +63,7 @@ public static partial class Scenes
     // A breakable paw of the sphinx: breaking it spawns a SphinxPaw, which counts it.
     public static Health SphinxPawStone(Vector3 position, int health)
     {
-        GameObject go = Asleep("Sphinx Paw Stone", position, new Vector3(2f, 1f, 2f));
+        GameObject go = Dormant("Sphinx Paw Stone", position, new Vector3(2f, 1f, 2f));
         go.GetComponent<Collider>().isTrigger = false;
         go.tag = "Breakable";
         go.AddComponent<Rigidbody>().isKinematic = true;
@@ -72,13 +72,13 @@ public static partial class Scenes
         GameObject paw = Host.Prefab("Sphinx Paw");
         paw.AddComponent<SphinxPaw>();
         Set(stone, "spawnOnDeath", paw);
-        return Wake(stone);
+        return Rouse(stone);
     }
 
     // Area around `center`: buttons 0 to 3 at its corners (-x-z, +x-z, -x+z, +x+z), crystal slots along +z.
     public static FireSaysController MemoryGame(Vector3 center, int slots, int rounds)
     {
-        GameObject go = Asleep("Memory Game", center + Vector3.up, new Vector3(12f, 4f, 12f));
+        GameObject go = Dormant("Memory Game", center + Vector3.up, new Vector3(12f, 4f, 12f));
         go.AddComponent<DealDamage>();
         FireSaysController game = go.AddComponent<FireSaysController>();
         Set(game, "totalSequences", rounds);
@@ -112,7 +112,7 @@ public static partial class Scenes
             Set(buttons[i], "controller", game);
         }
         Set(game, "buttons", buttons);
-        return Wake(game);
+        return Rouse(game);
     }
 
     public static PortalEnter_Level Portal(Vector3 position, int scene)
@@ -127,17 +127,17 @@ public static partial class Scenes
 
     public static TeleportInsideScene Teleport(Vector3 position, Vector3 destination, bool sidescroller, float ambient)
     {
-        TeleportInsideScene teleport = Asleep("Teleport", position, new Vector3(2f, 3f, 2f)).AddComponent<TeleportInsideScene>();
+        TeleportInsideScene teleport = Dormant("Teleport", position, new Vector3(2f, 3f, 2f)).AddComponent<TeleportInsideScene>();
         Set(teleport, "destination", Make("Teleport Destination", null, destination).transform);
         Set(teleport, "switchToSidescroller", sidescroller);
         Set(teleport, "ambientIntensity", ambient);
-        return Wake(teleport);
+        return Rouse(teleport);
     }
 
     // Rides from `from` to `to`, the camera on a path beside it.
     public static PlatformTransport Platform(Vector3 from, Vector3 to, bool final, bool sidescroller)
     {
-        GameObject go = Asleep("Moving Platform", from, new Vector3(3f, 1f, 3f));
+        GameObject go = Dormant("Moving Platform", from, new Vector3(3f, 1f, 3f));
         go.GetComponent<BoxCollider>().center = new Vector3(0f, 0.5f, 0f);
         PlatformTransport platform = go.AddComponent<PlatformTransport>();
         Set(platform, "isFinalPlatform", final);
@@ -149,7 +149,7 @@ public static partial class Scenes
         CameraPathAnimator cam = Path("Platform Camera Path", 4f, from + side, to + side);
         cam.animationObject = MainCamera.transform;
         Set(platform, "cameraPath", cam);
-        return Wake(platform);
+        return Rouse(platform);
     }
 
     public static PropelToIsland Launcher(Vector3 position, Vector3 target)

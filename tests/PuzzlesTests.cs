@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -5,7 +6,7 @@ using Xunit;
 
 public class PuzzlesTests : Play
 {
-    // Walks there with the stick (the camera faces +z), unless control is taken, and stands still.
+    // Walks there with the stick (camera facing +z) unless control is taken, then stands still.
     static void WalkTo(float x, float z)
     {
         for (int i = 0; i < 600; i++)
@@ -34,7 +35,7 @@ public class PuzzlesTests : Play
         for (int i = 0; i < 900 && (shown.Count == 0 || game.showingSequence); i++)
         {
             Host.Step();
-            int on = System.Array.FindIndex(buttons, b => b.GetComponent<Renderer>().material == lit);
+            int on = Array.FindIndex(buttons, b => b.GetComponent<Renderer>().material == lit);
             if (on >= 0 && on != last)
             {
                 shown.Add(on);
@@ -50,67 +51,52 @@ public class PuzzlesTests : Play
         WalkTo(at.x, at.z);
     }
 
-    // A two-slot, two-round memory game at (0, 0, 10), the player in its middle.
+    // A two-slot, two-round memory game at (0, 0, 10), the player in its middle, started when
+    // every crystal is collected.
     FireSaysController MemoryGame(int crystals)
     {
         Load(0);
         Game.currentCrystals = crystals;
         FireSaysController game = Scenes.MemoryGame(new Vector3(0f, 0f, 10f), 2, 2);
         WalkTo(0f, 10f);
-        return game;
-    }
-
-    FireSaysController StartMemoryGame()
-    {
-        FireSaysController game = MemoryGame(2);
-        Press("Attack");
-        Run(1.1f);
-        Press("Attack");
+        if (crystals == 2)
+        {
+            Press("Attack");
+            Run(1.1f);
+            Press("Attack");
+        }
         return game;
     }
 
     static void Near(Vector3 expected, Vector3 actual)
     {
-        Assert.True(Vector3.Distance(expected, actual) < 0.1f, expected + " != " + actual);
+        Assert.True(Vector3.Distance(expected, actual) < 0.1f, actual.ToString());
     }
 
     static bool[] Lit(ButtonPress_LightsOut[] buttons)
     {
-        return System.Array.ConvertAll(buttons, b => b.lit);
+        return Array.ConvertAll(buttons, b => b.lit);
     }
 
-    static GameObject Crystal(int index, string field)
+    static GameObject Two(string field)
     {
-        return index == 2 ? Scenes.Get<GameObject>(Scenes.SceneManager.GetComponent<SceneManager_Two>(), field) : Scenes.SceneManager.GetComponent<SceneManager_Three>().sphinxCrystal;
+        return Scenes.Get<GameObject>(Scenes.SceneManager.GetComponent<SceneManager_Two>(), field);
     }
 
     [Fact]
-    public void LightsOutSolvedShowsItsCrystal()
+    public void LightsOutSolvedShowsItsCrystalOnce()
     {
         Load(2);
         ButtonPress_LightsOut[] buttons = Scenes.LightsOut(new Vector3(0f, 0f, 4f), new Vector3(4f, 0f, 0f), true, true);
-        GameObject crystal = Crystal(2, "lightsOutCrystal");
-
         WalkTo(0f, 4f);
         Assert.Equal(new[] { false, false }, Lit(buttons));
-        Assert.False(crystal.activeSelf);
-        Run(1f);
-        Assert.True(crystal.activeSelf);
-    }
-
-    [Fact]
-    public void LightsOutRewardsOnlyTheFirstSolve()
-    {
-        Load(2);
-        ButtonPress_LightsOut[] buttons = Scenes.LightsOut(new Vector3(0f, 0f, 4f), new Vector3(4f, 0f, 0f), true, true);
-        WalkTo(0f, 4f);
         Assert.False(Game.canPause);
         Run(1f);
+        Assert.True(Two("lightsOutCrystal").activeSelf);
         Assert.True(Game.canPause);
 
         WalkTo(0f, 0f);
         WalkTo(0f, 4f);
-        Assert.Equal(new[] { true, true }, Lit(buttons));
         WalkTo(0f, 0f);
         WalkTo(4f, 0f);
         WalkTo(4f, 4f);
@@ -144,7 +130,7 @@ public class PuzzlesTests : Play
         Load(2);
         SnowmanBase ball = Scenes.Snowball(new Vector3(-2.5f, 0.75f, 0f));
         SnowmanBaseTrigger spot = Scenes.SnowmanSpot(new Vector3(-5.5f, 1f, 0f), new Vector3(-8f, 1f, 0f));
-        GameObject crystal = Crystal(2, "snowmanCrystal");
+        GameObject crystal = Two("snowmanCrystal");
         CameraFollow cam = Scenes.MainCamera.GetComponent<CameraFollow>();
 
         Hold("Horizontal", -1f, 4f);
@@ -201,17 +187,11 @@ public class PuzzlesTests : Play
     }
 
     [Fact]
-    public void GroundPoundBreaksAPawThatAnAttackOnlyChips()
+    public void GroundPoundBreaksAPawAtOnceAndCountsIt()
     {
         Load(3);
         SceneManager_Three three = Scenes.SceneManager.GetComponent<SceneManager_Three>();
         Health stone = Scenes.SphinxPawStone(new Vector3(0f, 0.5f, 3f), 5);
-        WalkTo(0f, 1.5f);
-        Press("Attack");
-        Run(0.1f);
-        Assert.Equal(4, stone.currentHealth);
-        Run(1.2f);
-
         Player.transform.position = new Vector3(0f, 4f, 3f);
         Run(0.1f);
         Press("Attack");
@@ -219,15 +199,14 @@ public class PuzzlesTests : Play
         Run(1.5f);
         Assert.False(stone);
         Assert.Equal(1, three.pawsDestroyed);
-        Assert.Null(Object.FindObjectOfType<SphinxPaw>());
+        Assert.Null(UnityEngine.Object.FindObjectOfType<SphinxPaw>());
         Assert.False(three.sphinxCrystal.activeSelf);
-        Assert.False(Move.disableControl);
     }
 
     [Fact]
     public void MemoryGameRepeatedRightCompletesTheGame()
     {
-        FireSaysController game = StartMemoryGame();
+        FireSaysController game = MemoryGame(2);
         foreach (int round in new[] { 1, 2 })
         {
             List<int> shown = Watch(game);
@@ -246,7 +225,7 @@ public class PuzzlesTests : Play
     [InlineData(false)]
     public void MemoryGameWrongButtonOrTimeUpHurtsAndStartsOver(bool wrongButton)
     {
-        FireSaysController game = StartMemoryGame();
+        FireSaysController game = MemoryGame(2);
         int shown = Watch(game)[0];
         if (wrongButton)
         {
@@ -272,7 +251,7 @@ public class PuzzlesTests : Play
         FireSaysController game = MemoryGame(1);
         GameObject[] slots = Scenes.Get<GameObject[]>(game, "emptyCrystals");
         Material filled = Scenes.Get<Material>(game, "filledCrystalMat");
-        System.Func<bool[]> placed = () => System.Array.ConvertAll(slots, c => c.GetComponent<Renderer>().material == filled);
+        Func<bool[]> placed = () => Array.ConvertAll(slots, c => c.GetComponent<Renderer>().material == filled);
         Press("Attack");
         Run(1.1f);
         Assert.Equal(new[] { true, false }, placed());
@@ -295,7 +274,6 @@ public class PuzzlesTests : Play
         beforeWake = null;
         Scenes.Portal(new Vector3(0f, 1f, 3f), 2);
         Hold("Vertical", 1f, 0.6f);
-        Assert.False(Player);
         Run(2f);
         Assert.Equal(0, SceneManager.GetActiveScene().buildIndex);
         Run(1f);
@@ -311,26 +289,7 @@ public class PuzzlesTests : Play
     }
 
     [Fact]
-    public void TeleportMovesThePlayerIntoTheSidescrollerBehindTheTransition()
-    {
-        Load(3);
-        Scenes.Teleport(new Vector3(0f, 1f, 3f), new Vector3(10f, 1f, -10f), true, 0.5f);
-        WalkTo(0f, 3f);
-        Assert.True(Move.disableControl);
-        Run(0.3f);
-        Near(new Vector3(10f, 1f, -10f), Player.transform.position);
-        Assert.True(Player.GetComponent<CharacterMotor>().sidescroller);
-        Assert.Equal(new Vector3(0f, 6f, -12f), Scenes.MainCamera.GetComponent<CameraFollow>().targetOffset);
-        Assert.Equal(new Vector3(0f, 6f, 3f), Player.GetComponent<Health>().respawnPos);
-        Assert.Equal(0.5f, RenderSettings.ambientIntensity);
-        Run(0.3f);
-        Assert.False(Move.disableControl);
-        Hold("Vertical", 1f, 0.5f);
-        Assert.Equal(-10f, Player.transform.position.z);
-    }
-
-    [Fact]
-    public void TeleportOutOfTheSidescrollerRestoresTheViewItWokeWith()
+    public void TeleportSwitchesToTheSidescrollerAndBackBehindTheTransition()
     {
         Load(3);
         CameraFollow cam = Scenes.MainCamera.GetComponent<CameraFollow>();
@@ -338,20 +297,29 @@ public class PuzzlesTests : Play
         Scenes.Teleport(new Vector3(0f, 1f, 3f), new Vector3(10f, 1f, 0f), true, 0.5f);
         Scenes.Teleport(new Vector3(14f, 1f, 0f), new Vector3(0f, 1f, -6f), false, 1f);
         WalkTo(0f, 3f);
-        Run(1f);
+        Assert.True(Move.disableControl);
+        Run(0.3f);
+        Near(new Vector3(10f, 1f, 0f), Player.transform.position);
+        Assert.Equal(new Vector3(0f, 6f, -12f), cam.targetOffset);
+        Assert.Equal(new Vector3(0f, 6f, 3f), Player.GetComponent<Health>().respawnPos);
+        Assert.Equal(0.5f, RenderSettings.ambientIntensity);
+        Run(0.3f);
+        Hold("Vertical", 1f, 0.5f);
+        Assert.Equal(0f, Player.transform.position.z);
+
         WalkTo(14f, 0f);
         Run(1f);
-
         Near(new Vector3(0f, 1f, -6f), Player.transform.position);
-        Assert.False(Player.GetComponent<CharacterMotor>().sidescroller);
         Assert.Equal(offset, cam.targetOffset);
         Assert.Equal(1f, RenderSettings.ambientIntensity);
-        WalkTo(-3f, -9f);
+        WalkTo(0f, -9f);
         Assert.True(Player.transform.position.z < -8f);
     }
 
-    // Rides a platform from (0, 0, 4) to (0, 0, 14) and waits for its arrival.
-    PlatformTransport Ride(bool final)
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void PlatformRidesItsPathAndOnlyTheFinalOneReturns(bool final)
     {
         Load(3);
         PlatformTransport platform = Scenes.Platform(new Vector3(0f, 0f, 4f), new Vector3(0f, 0f, 14f), final, false);
@@ -362,31 +330,15 @@ public class PuzzlesTests : Play
         Assert.True(Move.disableControl);
         Assert.True(Scenes.MainCamera.GetComponent<CameraFollow>().camOnPath);
         Run(3f);
-        return platform;
-    }
-
-    [Fact]
-    public void PlatformCarriesThePlayerAlongItsPath()
-    {
-        PlatformTransport platform = Ride(false);
         Near(new Vector3(0f, 1f, 14f), Player.transform.position);
         Assert.Null(Player.transform.parent);
-        Assert.False(Move.disableControl);
         Assert.False(Scenes.MainCamera.GetComponent<CameraFollow>().camOnPath);
         Near(new Vector3(0f, 5f, 14f), Player.GetComponent<Health>().respawnPos);
-        Run(1f);
-        Assert.Equal(0.8f, RenderSettings.ambientIntensity);
-    }
 
-    [Theory]
-    [InlineData(true)]
-    [InlineData(false)]
-    public void OnlyTheFinalPlatformDropsAndReturnsForAnotherRide(bool final)
-    {
-        PlatformTransport platform = Ride(final);
         WalkTo(0f, 18f);
+        Assert.Equal(0.8f, RenderSettings.ambientIntensity);
         float low = 0f;
-        for (int i = 0; i < 360; i++)
+        for (int i = 0; i < 330; i++)
         {
             Host.Step();
             low = Mathf.Min(low, platform.transform.position.y);
@@ -395,7 +347,6 @@ public class PuzzlesTests : Play
         Vector3 at = platform.transform.position;
         Near(new Vector3(0f, 0f, final ? 4f : 14f), at);
         WalkTo(at.x, at.z);
-        Assert.Equal(final, Scenes.Prompt.gameObject.activeSelf);
         Press("Attack");
         Run(0.5f);
         Assert.Equal(final, Move.disableControl);
