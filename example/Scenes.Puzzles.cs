@@ -3,8 +3,7 @@ using System.Globalization;
 using TMPro;
 using UnityEngine;
 
-// Puzzles and travel: lights out, snowman (level two); sphinx paws, teleports, platform, launcher,
-// goal, ambient light (level three); memory game, portals (hub); layer culling on every camera.
+// Puzzle and travel jobs, placed in the scenes that hold them.
 public static partial class Scenes
 {
     // For scripts whose Awake reads their fields: built inactive, woken once the fields are set.
@@ -19,6 +18,13 @@ public static partial class Scenes
     {
         component.gameObject.SetActive(true);
         return component;
+    }
+
+    static GameObject Effect(string name)
+    {
+        GameObject prefab = Host.Prefab(name);
+        prefab.AddComponent<ParticleSystem>().duration = 1f;
+        return prefab;
     }
 
     // A row of lights-out buttons, each linked to its neighbours, given to SceneManager_Two.
@@ -47,10 +53,12 @@ public static partial class Scenes
         GameObject go = Make("Snowball", null, position);
         go.AddComponent<SphereCollider>().radius = 0.75f;
         go.AddComponent<Rigidbody>().constraints = RigidbodyConstraints.FreezeRotation;
-        return go.AddComponent<SnowmanBase>();
+        SnowmanBase ball = go.AddComponent<SnowmanBase>();
+        Set(ball, "resetParticles", Effect("Snow Puff"));
+        return ball;
     }
 
-    // The base tweens to `position`, the head and arms drop onto it from above.
+    // The base tweens to `position`, the pieces drop onto it.
     public static SnowmanBaseTrigger SnowmanSpot(Vector3 trigger, Vector3 position)
     {
         SnowmanBaseTrigger spot = Trigger<SnowmanBaseTrigger>("Snowman Base Trigger", trigger, new Vector3(2f, 2f, 2f));
@@ -69,13 +77,11 @@ public static partial class Scenes
         go.AddComponent<Rigidbody>().isKinematic = true;
         Health stone = go.AddComponent<Health>();
         stone.originalHealth = health;
-        GameObject paw = Host.Prefab("Sphinx Paw");
-        paw.AddComponent<SphinxPaw>();
-        Set(stone, "spawnOnDeath", paw);
+        Set(stone, "spawnOnDeath", Host.Prefab("Sphinx Paw").AddComponent<SphinxPaw>().gameObject);
         return Rouse(stone);
     }
 
-    // Area around `center`: buttons 0 to 3 at its corners (-x-z, +x-z, -x+z, +x+z), crystal slots along +z.
+    // Buttons 0 to 3 at the area's corners (-x-z, +x-z, -x+z, +x+z), crystal slots on its +z side.
     public static FireSaysController MemoryGame(Vector3 center, int slots, int rounds)
     {
         GameObject go = Dormant("Memory Game", center + Vector3.up, new Vector3(12f, 4f, 12f));
@@ -83,9 +89,9 @@ public static partial class Scenes
         FireSaysController game = go.AddComponent<FireSaysController>();
         Set(game, "totalSequences", rounds);
         Set(game, "filledCrystalMat", Material("Filled Crystal"));
-        foreach (string sound in new[] { "failedSound", "completedSound", "filledCrystalSound", "allFilledCrystalSound" })
+        foreach (string field in new[] { "failedSound", "completedSound", "filledCrystalSound", "allFilledCrystalSound", "filledCrystalParticles", "allFilledCrystalParticles" })
         {
-            Set(game, sound, Clip(sound));
+            Set(game, field, field.EndsWith("Sound") ? Clip(field) : (object)Effect(field));
         }
         Transform cam = Make("Memory Camera", null, center + new Vector3(0f, 12f, -10f)).transform;
         cam.LookAt(center);
@@ -135,13 +141,13 @@ public static partial class Scenes
     }
 
     // Rides from `from` to `to`, the camera on a path beside it.
-    public static PlatformTransport Platform(Vector3 from, Vector3 to, bool final, bool sidescroller)
+    public static PlatformTransport Platform(Vector3 from, Vector3 to, bool final)
     {
         GameObject go = Dormant("Moving Platform", from, new Vector3(3f, 1f, 3f));
         go.GetComponent<BoxCollider>().center = new Vector3(0f, 0.5f, 0f);
         PlatformTransport platform = go.AddComponent<PlatformTransport>();
         Set(platform, "isFinalPlatform", final);
-        Set(platform, "switchToSidescroller", sidescroller);
+        Set(platform, "switchToSidescroller", false);
         Set(platform, "ambientIntensity", 0.8f);
         Set(platform, "playerPosition", Make("Platform Seat", go.transform, Vector3.up).transform);
         Set(platform, "movePath", Path("Platform Path", 4f, from, to));
@@ -159,15 +165,16 @@ public static partial class Scenes
         return launcher;
     }
 
-    public static Goal GoalZone(Vector3 position, int next, float delay, float lift)
+    // Lifts what stays inside and loads `next` after two seconds of the player's stay.
+    public static Goal GoalZone(Vector3 position, int next)
     {
         CapsuleCollider capsule = Make("Goal", null, position).AddComponent<CapsuleCollider>();
         capsule.radius = 1.5f;
         capsule.height = 12f;
         Goal goal = capsule.gameObject.AddComponent<Goal>();
         goal.nextLevelIndex = next;
-        goal.loadDelay = delay;
-        goal.lift = lift;
+        goal.loadDelay = 2f;
+        goal.lift = 11f;
         return goal;
     }
 
@@ -189,23 +196,20 @@ public static partial class Scenes
             string[] exits = { "sceneOneTransform", "sceneTwoTransform", "sceneThreeTransform" };
             for (int i = 0; i < 3; i++)
             {
-                Portal(new Vector3(-25f, 1f, 8f * i - 8f), i + 1);
                 Transform exit = Get<Transform>(SceneManager.GetComponent<SceneManager_Hub>(), exits[i]);
-                exit.position = new Vector3(-21f, 1f, 8f * i - 8f);
+                exit.position = Portal(new Vector3(-25f, 1f, 8f * i - 8f), i + 1).transform.position + new Vector3(4f, 0f, 0f);
                 exit.rotation = Quaternion.Euler(0f, 90f, 0f);
             }
-            FireSaysButton[] buttons = Get<FireSaysButton[]>(MemoryGame(new Vector3(35f, 0f, 35f), 5, 3), "buttons");
-            Readout.Show("fire", Readout.Lit(buttons, Get<Material>(buttons[0], "litMaterial"), ""));
+            Readout.Show("fire", Readout.Lit(Get<FireSaysButton[]>(MemoryGame(new Vector3(35f, 0f, 35f), 5, 3), "buttons"), ""));
         }
         else if (index == 2)
         {
-            ButtonPress_LightsOut[] buttons = LightsOut(new Vector3(12f, 0f, 6f), new Vector3(6f, 0f, 0f), true, false, true);
-            Readout.Show("lights", Readout.Lit(buttons, Get<Material>(buttons[0], "litMaterial"), "none"));
+            Readout.Show("lights", Readout.Lit(LightsOut(new Vector3(12f, 0f, 6f), new Vector3(6f, 0f, 0f), true, false, true), "none"));
             Trigger<LightsOutReset>("Lights Out Reset", new Vector3(28f, 1f, -6f), new Vector3(3f, 3f, 3f));
             Portal(new Vector3(20f, 1f, -14f), 0);
             Snowball(new Vector3(-22f, 0.75f, 4f));
             SnowmanSpot(new Vector3(-27f, 1f, 4f), new Vector3(-30f, 1f, 4f));
-            Trigger<Killzone>("Killzone", new Vector3(-22f, 0.5f, 7.5f), new Vector3(4f, 1f, 2f));
+            Set(Trigger<Killzone>("Killzone", new Vector3(-22f, 0.5f, 7.5f), new Vector3(4f, 1f, 2f)), "killParticles", Effect("Splash"));
         }
         else if (index == 3)
         {
@@ -216,9 +220,9 @@ public static partial class Scenes
             AmbientZone(new Vector3(30f, 1f, 0f), new Vector3(6f, 4f, 6f), 0.3f);
             Teleport(new Vector3(40f, 1f, -10f), new Vector3(70f, 1f, -30f), true, 0.6f);
             Teleport(new Vector3(80f, 1f, -30f), new Vector3(40f, 1f, -16f), false, 1f);
-            Platform(new Vector3(40f, 0f, 10f), new Vector3(70f, 0f, 10f), true, false);
+            Platform(new Vector3(40f, 0f, 10f), new Vector3(70f, 0f, 10f), true);
             Launcher(new Vector3(60f, 1f, 6f), new Vector3(60f, 40f, 30f));
-            GoalZone(new Vector3(85f, 1f, 0f), 0, 2f, 11f);
+            GoalZone(new Vector3(85f, 1f, 0f), 0);
             Portal(new Vector3(88f, 1f, -10f), 0);
             SceneManager_Three three = SceneManager.GetComponent<SceneManager_Three>();
             Readout.Show("paws", () => three.pawsDestroyed + "/" + three.pawsToDestroy);
@@ -241,9 +245,10 @@ public class Readout : MonoBehaviour
         Scenes.Texts[reported] = shown.text;
     }
 
-    // The indexes of the lamps showing the lit material, or `none`.
-    public static Func<string> Lit(Component[] lamps, Material lit, string none)
+    // The indexes of the buttons showing their lit material, or `none`.
+    public static Func<string> Lit(Component[] lamps, string none)
     {
+        Material lit = Scenes.Get<Material>(lamps[0], "litMaterial");
         return () =>
         {
             string on = string.Join(",", Array.FindAll(Array.ConvertAll(lamps, l => l.GetComponent<Renderer>().material == lit ? Array.IndexOf(lamps, l) : -1), i => i >= 0));

@@ -322,7 +322,7 @@ public class PuzzlesTests : Play
     public void PlatformRidesItsPathAndOnlyTheFinalOneReturns(bool final)
     {
         Load(3);
-        PlatformTransport platform = Scenes.Platform(new Vector3(0f, 0f, 4f), new Vector3(0f, 0f, 14f), final, false);
+        PlatformTransport platform = Scenes.Platform(new Vector3(0f, 0f, 4f), new Vector3(0f, 0f, 14f), final);
         WalkTo(0f, 4f);
         Assert.Equal("Press 'Attack' to start the platform", Scenes.Prompt.text);
         Press("Attack");
@@ -375,7 +375,7 @@ public class PuzzlesTests : Play
     public void GoalLiftsAndLoadsTheNextLevelOnceStayedIn()
     {
         Load(3);
-        Scenes.GoalZone(new Vector3(0f, 1f, 3f), 2, 2f, 11f);
+        Scenes.GoalZone(new Vector3(0f, 1f, 3f), 2);
         WalkTo(0f, 3f);
         Run(0.7f);
         WalkTo(0f, -2f);
