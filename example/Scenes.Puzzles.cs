@@ -20,13 +20,6 @@ public static partial class Scenes
         return component;
     }
 
-    static GameObject Effect(string name)
-    {
-        GameObject prefab = Host.Prefab(name);
-        prefab.AddComponent<ParticleSystem>().duration = 1f;
-        return prefab;
-    }
-
     // A row of lights-out buttons, each linked to its neighbours, given to SceneManager_Two.
     public static ButtonPress_LightsOut[] LightsOut(Vector3 first, Vector3 step, params bool[] lit)
     {

@@ -38,13 +38,6 @@ public static partial class Scenes
         return prefab;
     }
 
-    static GameObject Effect(string name)
-    {
-        GameObject prefab = Host.Prefab(name);
-        prefab.AddComponent<ParticleSystem>().duration = 1f;
-        return prefab;
-    }
-
     public static Dialog TalkingNpc(Vector3 position, params string[] lines)
     {
         Dialog dialog = Npc<Dialog>("Talking NPC", position);

@@ -32,7 +32,13 @@ public abstract class Play : IDisposable
     {
         if (index == 0 && !title)
         {
-            beforeWake += i => Scenes.Set(Scenes.SceneManager.GetComponent<SceneManager_Hub>(), "showTitleSequence", false);
+            beforeWake += i =>
+            {
+                if (i == 0)
+                {
+                    Scenes.Set(Scenes.SceneManager.GetComponent<SceneManager_Hub>(), "showTitleSequence", false);
+                }
+            };
         }
         Host.LoadScene(index);
         Host.Run(0.5f);

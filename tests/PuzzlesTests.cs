@@ -107,18 +107,20 @@ public class PuzzlesTests : Play
     [Fact]
     public void LightsOutResetRestoresTheStartingButtons()
     {
+        // The placed buttons and reset area: the footrace NPC placed after them answers Attack in
+        // any dialog area that updates after it.
         Load(2);
-        ButtonPress_LightsOut[] buttons = Scenes.LightsOut(new Vector3(0f, 0f, 4f), new Vector3(4f, 0f, 0f), true, false);
-        Scenes.Trigger<LightsOutReset>("Reset", new Vector3(-4f, 1f, 0f), new Vector3(3f, 3f, 3f));
-        WalkTo(4f, 4f);
-        Assert.Equal(new[] { false, true }, Lit(buttons));
+        ButtonPress_LightsOut[] buttons = Scenes.Get<ButtonPress_LightsOut[]>(Scenes.SceneManager.GetComponent<SceneManager_Two>(), "lightsOutButtons");
+        bool[] start = Lit(buttons);
+        WalkTo(18f, 6f);
+        Assert.NotEqual(start, Lit(buttons));
 
-        WalkTo(-4f, 0f);
+        WalkTo(28f, -6f);
         Assert.Equal("Press 'Attack' to reset the lights", Scenes.Prompt.text);
         Press("Attack");
         Assert.True(Move.disableControl);
         Run(0.3f);
-        Assert.Equal(new[] { true, false }, Lit(buttons));
+        Assert.Equal(start, Lit(buttons));
         Run(0.3f);
         Assert.False(Move.disableControl);
         Assert.True(Scenes.Prompt.gameObject.activeSelf);
