@@ -47,15 +47,7 @@ public class MenusTests : Play
     // A new run of the program over the same save folder.
     void Restart(int index, bool title = false)
     {
-        Assert.Empty(Host.Errors);
-        Host.Reset();
-        Host.SaveFolder = saveFolder;
-        Host.DataFolder = Path.Combine(saveFolder, "Assets");
-        SceneManager.sceneLoaded += (scene, mode) =>
-        {
-            Scenes.Build(scene.buildIndex);
-            beforeWake?.Invoke(scene.buildIndex);
-        };
+        Restart();
         Load(index, title);
     }
 

@@ -42,20 +42,6 @@ public abstract class PickupPlay : Play
         Assert.True(done());
     }
 
-    // The program started again on the same save folder.
-    protected void Restart()
-    {
-        Assert.Empty(Host.Errors);
-        Host.Reset();
-        Host.SaveFolder = saveFolder;
-        Host.DataFolder = Path.Combine(saveFolder, "Assets");
-        SceneManager.sceneLoaded += (scene, mode) =>
-        {
-            Scenes.Build(scene.buildIndex);
-            beforeWake?.Invoke(scene.buildIndex);
-        };
-    }
-
     protected static SceneManager_One One
     {
         get { return Scenes.SceneManager.GetComponent<SceneManager_One>(); }

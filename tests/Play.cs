@@ -17,6 +17,13 @@ public abstract class Play : IDisposable
 
     protected Play()
     {
+        Restart();
+    }
+
+    // A new run of the program over the same save folder.
+    protected void Restart()
+    {
+        Assert.Empty(Host.Errors);
         Host.Reset();
         Host.SaveFolder = saveFolder;
         Host.DataFolder = Path.Combine(saveFolder, "Assets");
