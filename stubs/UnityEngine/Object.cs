@@ -132,7 +132,7 @@ namespace UnityEngine
             {
                 foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (!field.IsNotSerialized)
+                    if (!field.IsDefined(typeof(NonSerializedAttribute)))
                     {
                         field.SetValue(to, Remap(field.GetValue(from), map));
                     }
