@@ -17,11 +17,6 @@ public class CameraPath : MonoBehaviour
         get { return points[index]; }
     }
 
-    public int numberOfPoints
-    {
-        get { return points.Count; }
-    }
-
     public CameraPathControlPoint AddPoint(Vector3 worldPosition)
     {
         CameraPathControlPoint point = new CameraPathControlPoint { worldPosition = worldPosition };

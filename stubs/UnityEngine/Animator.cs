@@ -24,26 +24,6 @@ namespace UnityEngine
             parameters = parameters.SetItem(name, value);
         }
 
-        public float GetFloat(string name)
-        {
-            return parameters.GetValueOrDefault(name) is float f ? f : 0;
-        }
-
-        public void SetInteger(string name, int value)
-        {
-            parameters = parameters.SetItem(name, value);
-        }
-
-        public int GetInteger(string name)
-        {
-            return parameters.GetValueOrDefault(name) is int i ? i : 0;
-        }
-
-        public void SetTrigger(string name)
-        {
-            SetBool(name, true);
-        }
-
         public void Play(string state, int layer = -1)
         {
             states = states.SetItem(layer < 0 ? 0 : layer, state);
@@ -52,16 +32,6 @@ namespace UnityEngine
         public void SetLayerWeight(int layer, float weight)
         {
             weights = weights.SetItem(layer, weight);
-        }
-
-        public float GetLayerWeight(int layer)
-        {
-            return weights.TryGetValue(layer, out float w) ? w : layer == 0 ? 1 : 0;
-        }
-
-        public string CurrentState(int layer = 0)
-        {
-            return states.GetValueOrDefault(layer);
         }
     }
 }

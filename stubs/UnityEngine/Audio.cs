@@ -17,8 +17,6 @@ namespace UnityEngine
         public float volume = 1;
         public float pitch = 1;
         public bool loop;
-        public float spatialBlend;
-        public bool playOnAwake = true;
         bool playing;
         float startTime;
 

@@ -152,16 +152,6 @@ namespace UnityEngine
         {
             Console.Out.WriteLine(message);
         }
-
-        public static void LogWarning(object message)
-        {
-            Console.Out.WriteLine("Warning: " + message);
-        }
-
-        public static void LogError(object message)
-        {
-            Console.Out.WriteLine("Error: " + message);
-        }
     }
 
     public static class Gizmos
@@ -190,19 +180,9 @@ namespace UnityEngine
     {
         static HashSet<KeyCode> queued = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), previous = new HashSet<KeyCode>();
 
-        public static bool GetKey(KeyCode key)
-        {
-            return down.Contains(key);
-        }
-
         public static bool GetKeyDown(KeyCode key)
         {
             return down.Contains(key) && !previous.Contains(key);
-        }
-
-        public static bool GetKeyUp(KeyCode key)
-        {
-            return previous.Contains(key) && !down.Contains(key);
         }
 
         internal static void HostPress(KeyCode key)

@@ -94,15 +94,6 @@ namespace UnityEngine
         {
             return (int[])subMeshes[submesh].Clone();
         }
-
-        public void SetTriangles(int[] triangles, int submesh)
-        {
-            while (subMeshes.Count <= submesh)
-            {
-                subMeshes = subMeshes.Add(new int[0]);
-            }
-            subMeshes = subMeshes.SetItem(submesh, (int[])triangles.Clone());
-        }
     }
 
     public class MeshFilter : Component
@@ -125,8 +116,6 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public float nearClipPlane = 0.3f;
-        public float farClipPlane = 1000;
-        public float fieldOfView = 60;
         float[] cullDistances = new float[32];
 
         public float[] layerCullDistances

@@ -31,11 +31,6 @@ namespace UnityEngine
             get { return loaded && !Engine.pendingScene.HasValue; }
         }
 
-        public float progress
-        {
-            get { return isDone ? 1f : 0.9f; }
-        }
-
         internal static void HostEndFrame()
         {
             foreach (AsyncOperation operation in started.ToArray())

@@ -135,36 +135,6 @@ namespace UnityEngine.UI
         float min, max = 1f, current;
         bool whole;
 
-        public float minValue
-        {
-            get => min;
-            set
-            {
-                min = value;
-                Set(current);
-            }
-        }
-
-        public float maxValue
-        {
-            get => max;
-            set
-            {
-                max = value;
-                Set(current);
-            }
-        }
-
-        public bool wholeNumbers
-        {
-            get => whole;
-            set
-            {
-                whole = value;
-                Set(current);
-            }
-        }
-
         public float value
         {
             get => current;
