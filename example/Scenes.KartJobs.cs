@@ -12,8 +12,8 @@ public static partial class Scenes
         KartEnterTrigger enter = Trigger<KartEnterTrigger>("Kart Enter Trigger", kart.transform.position, new Vector3(4.5f, 2f, 8f));
         Set(enter, "fixingParticles", Particles(enter.transform));
         Set(enter, "fixingSound", Clip("Fixing"));
-        Set(enter, "dirtyMaterial", Material("Dirty Kart"));
-        Set(enter, "fixedMaterial", Material("Fixed Kart"));
+        Set(enter, "dirtyMaterial", new Material("Dirty Kart"));
+        Set(enter, "fixedMaterial", new Material("Fixed Kart"));
         return enter;
     }
 

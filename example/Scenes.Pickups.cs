@@ -12,7 +12,7 @@ public static partial class Scenes
         {
             go.AddComponent<BoxCollider>();
         }
-        go.AddComponent<MeshRenderer>().material = Material(name);
+        go.AddComponent<MeshRenderer>().material = new Material(name);
         Particles(go.transform);
         T pickup = go.AddComponent<T>();
         pickup.collectSound = Clip(name + " Sound", 0.5f);

@@ -24,7 +24,7 @@ public static partial class Scenes
     public static ButtonPress_LightsOut[] LightsOut(Vector3 first, Vector3 step, params bool[] lit)
     {
         ButtonPress_LightsOut[] buttons = new ButtonPress_LightsOut[lit.Length];
-        Material on = Material("Lit"), off = Material("Unlit");
+        Material on = new Material("Lit"), off = new Material("Unlit");
         for (int i = 0; i < lit.Length; i++)
         {
             buttons[i] = Trigger<ButtonPress_LightsOut>("Lights Out " + i, first + step * i, new Vector3(2f, 0.5f, 2f));
@@ -81,7 +81,7 @@ public static partial class Scenes
         go.AddComponent<DealDamage>();
         FireSaysController game = go.AddComponent<FireSaysController>();
         Set(game, "totalSequences", rounds);
-        Set(game, "filledCrystalMat", Material("Filled Crystal"));
+        Set(game, "filledCrystalMat", new Material("Filled Crystal"));
         foreach (string field in new[] { "failedSound", "completedSound", "filledCrystalSound", "allFilledCrystalSound", "filledCrystalParticles", "allFilledCrystalParticles" })
         {
             Set(game, field, field.EndsWith("Sound") ? Clip(field) : (object)Effect(field));
@@ -93,16 +93,16 @@ public static partial class Scenes
         for (int i = 0; i < slots; i++)
         {
             empty[i] = Make("Empty Crystal " + i, null, center + new Vector3((i - (slots - 1) / 2f) * 1.5f, 1f, 5f));
-            empty[i].AddComponent<MeshRenderer>().material = Material("Empty Crystal");
+            empty[i].AddComponent<MeshRenderer>().material = new Material("Empty Crystal");
             Particles(empty[i].transform);
         }
         Set(game, "emptyCrystals", empty);
         FireSaysButton[] buttons = new FireSaysButton[4];
-        Material lit = Material("Fire Lit");
+        Material lit = new Material("Fire Lit");
         for (int i = 0; i < 4; i++)
         {
             GameObject b = Trigger<MeshRenderer>("Memory Button " + i, center + new Vector3(i % 2 * 6f - 3f, 0f, i / 2 * 6f - 3f), new Vector3(2f, 0.5f, 2f)).gameObject;
-            b.GetComponent<Renderer>().material = Material("Fire Unlit");
+            b.GetComponent<Renderer>().material = new Material("Fire Unlit");
             b.AddComponent<Animator>();
             buttons[i] = b.AddComponent<FireSaysButton>();
             Set(buttons[i], "buttonNumber", i);

@@ -32,9 +32,9 @@ public static partial class Scenes
     {
         GameObject prefab = Host.Prefab("Crystal");
         prefab.tag = "Crystal";
-        prefab.AddComponent<MeshRenderer>().material = Material("Crystal");
+        prefab.AddComponent<MeshRenderer>().material = new Material("Crystal");
         Host.Prefab("Particles").AddComponent<ParticleSystem>().transform.SetParent(prefab.transform, false);
-        Set(prefab.AddComponent<Pickup_Crystal>(), "collectedMaterial", Material("Collected Crystal"));
+        Set(prefab.AddComponent<Pickup_Crystal>(), "collectedMaterial", new Material("Collected Crystal"));
         return prefab;
     }
 

@@ -26,11 +26,6 @@ namespace UnityEngine
             }
         }
 
-        public bool isDone
-        {
-            get { return loaded && !Engine.pendingScene.HasValue; }
-        }
-
         internal static void HostEndFrame()
         {
             foreach (AsyncOperation operation in started.ToArray())
