@@ -11,11 +11,18 @@ public static partial class Scenes
         return go;
     }
 
+    // What the player can stand on and see carries a mesh and a material: the footsteps read them.
+    static void Surface(MeshRenderer renderer)
+    {
+        renderer.material = new Material(renderer.name);
+        renderer.gameObject.AddComponent<MeshFilter>().sharedMesh = new Mesh();
+    }
+
     // A loose body; drag stands for the ground friction that stops it after a knock.
     public static GameObject Body(string name, Vector3 position, string tag = "Untagged", int health = 0)
     {
         GameObject go = Wall(position, Vector3.one, name, tag);
-        go.AddComponent<MeshRenderer>();
+        Surface(go.AddComponent<MeshRenderer>());
         Rigidbody body = go.AddComponent<Rigidbody>();
         body.constraints = RigidbodyConstraints.FreezeRotation;
         body.drag = 4f;
@@ -45,7 +52,7 @@ public static partial class Scenes
     public static FallingBlock FallingBlock(Vector3 position)
     {
         GameObject block = Wall(position, new Vector3(3f, 0.5f, 3f), "Falling Block");
-        block.AddComponent<MeshRenderer>();
+        Surface(block.AddComponent<MeshRenderer>());
         // Falls level: the stand-in's contacts do not stop a spin, so a tipped block would tumble on.
         block.AddComponent<Rigidbody>().constraints = RigidbodyConstraints.FreezeRotation;
         BoxCollider top = Make("Falling Block Top", block.transform, new Vector3(0f, 0.4f, 0f)).AddComponent<BoxCollider>();

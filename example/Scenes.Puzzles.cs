@@ -66,6 +66,7 @@ public static partial class Scenes
     {
         GameObject go = Dormant("Sphinx Paw Stone", position, new Vector3(2f, 1f, 2f));
         go.GetComponent<Collider>().isTrigger = false;
+        Surface(go.GetComponent<MeshRenderer>());
         go.tag = "Breakable";
         go.AddComponent<Rigidbody>().isKinematic = true;
         Health stone = go.AddComponent<Health>();

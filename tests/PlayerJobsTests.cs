@@ -246,6 +246,15 @@ public class PlayerJobsTests : Play
         int slow = Steps(0.5f), fast = Steps(1f);
         Assert.InRange(slow, 2, 3);
         Assert.InRange(fast, 4, 5);
+
+        // On a placed body, whose mesh and material the steps read.
+        GameObject crate = Scenes.Body("Crate", Pos + new Vector3(-2f, -0.5f, 0f));
+        crate.transform.localScale = new Vector3(12f, 1f, 4f);
+        Player.transform.position += Vector3.up;
+        Run(0.5f);
+        Assert.InRange(Steps(0.5f), 2, 3);
+        Assert.True(Pos.y > 1.9f);
+        Assert.Empty(Host.Errors);
     }
 
     [Fact]
