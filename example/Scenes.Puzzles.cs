@@ -196,6 +196,10 @@ public static partial class Scenes
             }
             Readout.Show("fire", Readout.Lit(Get<FireSaysButton[]>(MemoryGame(new Vector3(35f, 0f, 35f), 5, 3), "buttons"), ""));
         }
+        else if (index == 1)
+        {
+            Portal(new Vector3(0f, 1f, -20f), 0);
+        }
         else if (index == 2)
         {
             Readout.Show("lights", Readout.Lit(LightsOut(new Vector3(12f, 0f, 6f), new Vector3(6f, 0f, 0f), true, false, true), "none"));

@@ -288,6 +288,13 @@ public class PuzzlesTests : Play
         Assert.Equal(0, SceneManager.GetActiveScene().buildIndex);
         Assert.Equal(GameManager.activeScene.MainHub, Game.level);
         Assert.Equal(Scenes.Get<Transform>(Scenes.SceneManager.GetComponent<SceneManager_Hub>(), "sceneTwoTransform").position, Player.transform.position);
+
+        // Level one's own portal, placed by the start.
+        Load(1);
+        Hold("Vertical", 1f, 3f);
+        Run(3f);
+        Assert.Equal(0, SceneManager.GetActiveScene().buildIndex);
+        Assert.Equal(Scenes.Get<Transform>(Scenes.SceneManager.GetComponent<SceneManager_Hub>(), "sceneOneTransform").position, Player.transform.position);
     }
 
     [Fact]
