@@ -75,7 +75,8 @@ public static partial class Scenes
         return Rouse(stone);
     }
 
-    // Buttons 0 to 3 at the area's corners (-x-z, +x-z, -x+z, +x+z), crystal slots on its +z side.
+    // Buttons 0 to 3 at the area's corners (-x-z, +x-z, -x+z, +x+z), crystal slots on its +z side:
+    // as many as the scenes offer crystals, since each crystal held fills the next slot.
     public static FireSaysController MemoryGame(Vector3 center, int slots, int rounds)
     {
         GameObject go = Dormant("Memory Game", center + Vector3.up, new Vector3(12f, 4f, 12f));
@@ -194,7 +195,7 @@ public static partial class Scenes
                 exit.position = Portal(new Vector3(-25f, 1f, 8f * i - 8f), i + 1).transform.position + new Vector3(4f, 0f, 0f);
                 exit.rotation = Quaternion.Euler(0f, 90f, 0f);
             }
-            Readout.Show("fire", Readout.Lit(Get<FireSaysButton[]>(MemoryGame(new Vector3(35f, 0f, 35f), 5, 3), "buttons"), ""));
+            Readout.Show("fire", Readout.Lit(Get<FireSaysButton[]>(MemoryGame(new Vector3(35f, 0f, 35f), 9, 3), "buttons"), ""));
         }
         else if (index == 1)
         {

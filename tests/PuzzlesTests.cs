@@ -51,15 +51,20 @@ public class PuzzlesTests : Play
         WalkTo(at.x, at.z);
     }
 
-    // A two-slot, two-round memory game at (0, 0, 10), the player in its middle, started when
-    // every crystal is collected.
+    // The crystals the four scenes offer: the hub's, both traders', the kart race's, the windmill's,
+    // lights out's, the snowman's, the footrace's and the sphinx paws'.
+    const int Offered = 9;
+
+    // The hub's three-round memory game at (35, 0, 35), the player in its middle, started when
+    // every crystal offered is placed.
     FireSaysController MemoryGame(int crystals)
     {
         Load(0);
         Game.currentCrystals = crystals;
-        FireSaysController game = Scenes.MemoryGame(new Vector3(0f, 0f, 10f), 2, 2);
-        WalkTo(0f, 10f);
-        if (crystals == 2)
+        FireSaysController game = UnityEngine.Object.FindObjectOfType<FireSaysController>();
+        Player.transform.position = new Vector3(35f, 1f, 25f);
+        WalkTo(35f, 35f);
+        if (crystals == Offered)
         {
             Press("Attack");
             Run(1.1f);
@@ -208,13 +213,13 @@ public class PuzzlesTests : Play
     [Fact]
     public void MemoryGameRepeatedRightCompletesTheGame()
     {
-        FireSaysController game = MemoryGame(2);
-        foreach (int round in new[] { 1, 2 })
+        FireSaysController game = MemoryGame(Offered);
+        foreach (int round in new[] { 1, 2, 3 })
         {
             List<int> shown = Watch(game);
             Assert.Equal(round, shown.Count);
             shown.ForEach(b => Step(game, b));
-            WalkTo(0f, 10f);
+            WalkTo(35f, 35f);
         }
         Assert.False(Scenes.Panels["Title"].activeInHierarchy);
         Run(8f);
@@ -227,7 +232,7 @@ public class PuzzlesTests : Play
     [InlineData(false)]
     public void MemoryGameWrongButtonOrTimeUpHurtsAndStartsOver(bool wrongButton)
     {
-        FireSaysController game = MemoryGame(2);
+        FireSaysController game = MemoryGame(Offered);
         int shown = Watch(game)[0];
         if (wrongButton)
         {
@@ -241,7 +246,7 @@ public class PuzzlesTests : Play
         Run(3.5f);
         Assert.False(Scenes.MainCamera.GetComponent<CameraFollow>().camPositionOverride);
 
-        WalkTo(0f, 10f);
+        WalkTo(35f, 35f);
         Assert.Equal("Press 'Attack' to begin", Scenes.Prompt.text);
         Press("Attack");
         Assert.Single(Watch(game));
@@ -256,16 +261,17 @@ public class PuzzlesTests : Play
         Func<bool[]> placed = () => Array.ConvertAll(slots, c => c.GetComponent<Renderer>().material == filled);
         Press("Attack");
         Run(1.1f);
-        Assert.Equal(new[] { true, false }, placed());
+        Assert.True(placed()[0]);
+        Assert.Single(placed(), true);
         Press("Attack");
         Run(1.1f);
         Assert.Equal("Press 'Attack' to place the Crystals", Scenes.Prompt.text);
         Assert.False(game.showingSequence);
 
-        Game.currentCrystals = 2;
+        Game.currentCrystals = Offered;
         Press("Attack");
         Run(1.1f);
-        Assert.Equal(new[] { true, true }, placed());
+        Assert.DoesNotContain(false, placed());
         Assert.Equal("Press 'Attack' to begin", Scenes.Prompt.text);
     }
 
