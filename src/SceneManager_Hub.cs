@@ -117,6 +117,7 @@ public class SceneManager_Hub : MonoBehaviour
         if (canRestartGame && ReInput.players.GetPlayer(0).GetButtonDown("Submit"))
         {
             //reload scene
+            GameManager.instance.canPause = true;
             LeanTween.reset();
             SceneManager.LoadScene(SceneManager.GetActiveScene().buildIndex);
         }

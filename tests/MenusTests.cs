@@ -293,6 +293,8 @@ public class MenusTests : Play
     {
         Load(0);
         SceneManager_Hub hub = Scenes.SceneManager.GetComponent<SceneManager_Hub>();
+        // As the memory game's win does before the ending.
+        Game.canPause = false;
         hub.CallGameComplete();
         Run(1f);
         Assert.False(Scenes.UI.mainCanvas.activeSelf);
@@ -313,6 +315,8 @@ public class MenusTests : Play
         Assert.Equal(0, SceneManager.GetActiveScene().buildIndex);
         Assert.True(Scenes.UI.mainCanvas.activeSelf);
         Assert.False(Shown("Title"));
+        Press("Pause");
+        Assert.True(Game.gamePaused && Shown("Pause"));
     }
 
     [Fact]
