@@ -2,12 +2,13 @@ using TMPro;
 using UnityEngine;
 
 // Pickups: coins, platinum coins, crystals, health, the kart part, windmill blades and their
-// windmill, and the spilled coin that flies up and goes back to the pool after its time.
+// windmill, and the spilled coin that a broken crate throws out and that goes back to the pool
+// after its time.
 public static partial class Scenes
 {
-    static T Pickup<T>(string name, Vector3 position, bool box = false) where T : Pickup_Base
+    static T Pickup<T>(string name, Vector3 position, bool box = false, bool prefab = false) where T : Pickup_Base
     {
-        GameObject go = Make(name, null, position);
+        GameObject go = prefab ? Host.Prefab(name) : Make(name, null, position);
         if (box)
         {
             go.AddComponent<BoxCollider>();
@@ -57,13 +58,11 @@ public static partial class Scenes
         return Trigger<WindmillTrigger>("Windmill", position, new Vector3(2f, 4f, 2f));
     }
 
-    // A coin thrown out with a random impulse: a trigger to collect it, a solid child to land on,
-    // air drag to keep it near, and a timed return to the pool.
-    public static GameObject SpilledCoin(Vector3 position, float despawnTime)
+    // The prefab of a coin thrown out with a random impulse: a trigger to collect it, a solid child
+    // to land on, air drag to keep it near, and a timed return to the pool.
+    public static GameObject SpilledCoin(float despawnTime)
     {
-        GameObject go = Coin(position).gameObject;
-        go.name = "Spilled Coin";
-        go.GetComponent<SphereCollider>().radius = 1.5f;
+        GameObject go = Pickup<Pickup_Coin>("Spilled Coin", Vector3.zero, false, true).gameObject;
         go.AddComponent<Rigidbody>().drag = 3f;
         GameObject solid = Make("Spilled Coin Body", go.transform);
         solid.AddComponent<BoxCollider>().size = new Vector3(0.3f, 0.3f, 0.3f);
@@ -94,7 +93,12 @@ public static partial class Scenes
             Windmill(new Vector3(-29f, 1f, 0f));
             Get<GameObject>(one, "windmillCrystal").transform.position = new Vector3(-33f, 1.5f, 0f);
             KartPart(new Vector3(-38f, 1f, 0f), "A kart part! Someone could fix a kart with this.");
-            Panels["Spilled Coin"] = SpilledCoin(new Vector3(-45f, 1f, 0f), 30f);
+            // Where a spilled coin is while it can be collected.
+            Readout.Show("spilled", () =>
+            {
+                Despawn_PoolManager coin = Object.FindObjectOfType<Despawn_PoolManager>();
+                return coin && coin.GetComponent<Collider>().enabled ? coin.transform.position.ToString() : "";
+            });
         }
     }
 }

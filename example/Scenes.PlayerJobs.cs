@@ -97,7 +97,7 @@ public static partial class Scenes
         }
         // The camera faces -z here: Horizontal=-1 walks east (+x), Vertical=-1 north (+z). The rows
         // z = 4 and z = -4 are kept free to walk along. Combat row, z = 0.
-        Body("Crate", new Vector3(30f, 0.5f, 0f), "Breakable", 1);
+        Set(Body("Crate", new Vector3(30f, 0.5f, 0f), "Breakable", 1).GetComponent<Health>(), "spawnOnDeath", SpilledCoin(30f));
         Enemy(new Vector3(38f, 0.5f, 0f));
         Enemy(new Vector3(46f, 0.5f, 0f));
         Enemy(new Vector3(54f, 0.5f, 0f), true);

@@ -2,7 +2,7 @@ using System.Collections;
 using UnityEngine;
 
 // Hit points for the player, enemies and breakables. The player respawns at respawnPos after
-// dying; anything else spawns spawnOnDeath (if set) and is destroyed.
+// dying; anything else spawns spawnOnDeath (if set) from the pool and is destroyed.
 public class Health : MonoBehaviour
 {
     public int originalHealth = 3;
@@ -79,7 +79,7 @@ public class Health : MonoBehaviour
 
         if (spawnOnDeath)
         {
-            Instantiate(spawnOnDeath, transform.position, transform.rotation);
+            PathologicalGames.PoolManager.Pools["PoolManager"].Spawn(spawnOnDeath.transform, transform.position, transform.rotation);
         }
 
         Destroy(gameObject);

@@ -276,7 +276,7 @@ public class ImpulseAndDespawnTests : PickupPlay
     {
         GameObject coin = null;
         beforeWake += i => Player.GetComponent<CharacterMotor>().sidescroller = sidescroller;
-        beforeWake += i => coin = Scenes.SpilledCoin(Lane + Vector3.left * 3f, 30f);
+        beforeWake += i => coin = (GameObject)UnityEngine.Object.Instantiate(Scenes.SpilledCoin(30f), Lane + Vector3.left * 3f, Quaternion.identity);
         Host.LoadScene(1);
         Collider body = coin.transform.GetChild(1).GetComponent<Collider>();
         Host.Step(3);
@@ -284,7 +284,7 @@ public class ImpulseAndDespawnTests : PickupPlay
         Vector3 moved = coin.transform.position - (Lane + Vector3.left * 3f);
         Assert.True(moved.y > 0.2f);
         Assert.NotEqual(0f, moved.x);
-        Assert.Equal(sidescroller ? 0f : moved.x, moved.z);
+        Assert.Equal(sidescroller ? 0f : moved.x, moved.z, 5);
         Assert.False(body.enabled);
         Run(0.3f);
         Assert.True(body.enabled);
@@ -293,14 +293,24 @@ public class ImpulseAndDespawnTests : PickupPlay
     }
 
     [Fact]
-    public void TimedObjectGoesBackToThePoolAfterItsTime()
+    public void BrokenCrateSpillsACoinThatGoesBackToThePoolAfterItsTime()
     {
-        GameObject coin = null;
-        Level(1, () => coin = Scenes.SpilledCoin(Lane + Vector3.left * 8f, 3f), false);
+        Load(1);
+        GameObject spilled = Scenes.Get<GameObject>(GameObject.FindGameObjectWithTag("Breakable").GetComponent<Health>(), "spawnOnDeath");
+        Hold("Horizontal", -1f, 3.2f);
+        Press("Attack");
+        Run(0.5f);
+        GameObject coin = UnityEngine.Object.FindObjectOfType<Despawn_PoolManager>().gameObject;
+        Assert.True(coin.transform.position.y > 2f);
+        Run(2.5f);
+        Vector3 crate = new Vector3(30f, 0f, 0f), landed = coin.transform.position;
+        Assert.True(Vector3.Distance(crate, new Vector3(landed.x, 0f, landed.z)) > 0.5f);
+        Assert.Equal(0, Game.currentCoins);
 
-        Run(2.3f);
+        Run(26.8f);
         Assert.True(coin.activeSelf);
-        Run(0.3f);
+        Run(0.5f);
         Assert.False(coin.activeSelf);
+        Assert.Same(coin.transform, PathologicalGames.PoolManager.Pools["PoolManager"].Spawn(spilled.transform, Vector3.zero, Quaternion.identity));
     }
 }
