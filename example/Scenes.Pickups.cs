@@ -62,7 +62,7 @@ public static partial class Scenes
     // to land on, air drag to keep it near, and a timed return to the pool.
     public static GameObject SpilledCoin(float despawnTime)
     {
-        GameObject go = Pickup<Pickup_Coin>("Spilled Coin", Vector3.zero, false, true).gameObject;
+        GameObject go = Pickup<Pickup_Coin>("Spilled Coin", Vector3.zero, prefab: true).gameObject;
         go.AddComponent<Rigidbody>().drag = 3f;
         GameObject solid = Make("Spilled Coin Body", go.transform);
         solid.AddComponent<BoxCollider>().size = new Vector3(0.3f, 0.3f, 0.3f);
