@@ -5,7 +5,7 @@ public class Despawn_PoolManager : MonoBehaviour
 {
 	[SerializeField] private float despawnTime = 5;
 
-	private void Start () 
+	private void OnEnable () 
 	{
 		StartCoroutine(Despawn());
 	}

@@ -87,12 +87,14 @@ public class GameManager : MonoBehaviour
     
     void Awake()
     {
-		// Any other GameManager found is destroyed so only this one survives scene loads.
-		GameManager obj = FindObjectOfType(typeof(GameManager)) as GameManager;
-        if (obj != this)
+		// A manager that already persists from an earlier scene is kept and this duplicate is
+		// destroyed, so only the first one survives scene loads.
+        if (_instance != null && _instance != this)
         {
-            Destroy(obj.gameObject);
+            Destroy(gameObject);
+            return;
         }
+        _instance = this;
 
         DontDestroyOnLoad(this.gameObject);
         
@@ -189,7 +191,8 @@ public class GameManager : MonoBehaviour
 
 		if (ES2.Exists("Firewing64Settings.sav?tag=ResolutionSelected"))
 		{
-			resolutionSelected = ES2.Load<int>("Firewing64Settings.sav?tag=ResolutionSelected");
+			// A saved index past this display's list (another monitor) falls back to its last entry.
+			resolutionSelected = Mathf.Min(ES2.Load<int>("Firewing64Settings.sav?tag=ResolutionSelected"), Screen.resolutions.Length - 1);
 		}
 		else
 		{
@@ -234,7 +237,6 @@ public class GameManager : MonoBehaviour
 			Cursor.visible = true;
 		}
 		
-		// A saved index beyond the current list of resolutions would throw here.
 		Screen.SetResolution(Screen.resolutions[resolutionSelected].width, Screen.resolutions[resolutionSelected].height, runInFullscreen);
 
 		UIManager uiManager = Camera.main.GetComponent<UIManager>();

@@ -211,8 +211,8 @@ public class PlatformTransport : MonoBehaviour
     {
         yield return new WaitForSeconds(5);
 
-        // The drop tweens 3 units down over 1 second; the position is then reset to the start
-        // right after the matching 1 second wait.
+        // The drop tweens 3 units down over 1 second; after the matching 1 second wait the drop is
+        // cancelled, so its last step cannot land after the reset to the start.
         LeanTween.move(gameObject, new Vector3(transform.position.x, transform.position.y - 3, transform.position.z), 1.0f).setEase(LeanTweenType.easeInOutQuad);
         yield return new WaitForSeconds(1);
 
@@ -220,6 +220,7 @@ public class PlatformTransport : MonoBehaviour
         player.inDialogArea = false;
         ui.HideActivationPrompt();
 
+        LeanTween.cancel(gameObject);
         transform.position = startingPos;
         platformCanMove = true;
     }

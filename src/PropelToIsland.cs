@@ -72,9 +72,8 @@ public class PropelToIsland : MonoBehaviour
         
         Vector3 dir = fireLocation.position - transform.position;
         dir = dir.normalized;
-        // Relative force: dir is a world vector applied in the body's local axes, so the result
-        // depends on the player's rotation.
-        playerRB.AddRelativeForce(dir * fireForce, ForceMode.Impulse);
+        // dir is a world vector, so it is applied in world axes whatever the player's rotation.
+        playerRB.AddForce(dir * fireForce, ForceMode.Impulse);
 
         // Control and the clip plane come back after a fixed ten seconds whether or not the player
         // has landed.

@@ -17,8 +17,9 @@ public class Showcase_HDScreenshots : MonoBehaviour
 
 	public static string ScreenShotName() 
 	{
-		// Names resolve to the second, so two shots in the same second share a name.
-		return string.Format("/screenshots/Screen_{0}.png", System.DateTime.Now.ToString("MM-dd-yyyy_HH-mm-ss"));
+		// Names resolve to the second, so two shots in the same second share a name. The file goes
+		// in the screenshots folder beside the data path, which Update creates.
+		return string.Format("{0}/../screenshots/Screen_{1}.png", Application.dataPath, System.DateTime.Now.ToString("MM-dd-yyyy_HH-mm-ss"));
 	}
  	
 	void Update() 

@@ -1163,6 +1163,8 @@ public class UIManager: MonoBehaviour
             optionsTitle.text = "Options";
             GameManager.instance.optionsMenuOpen = true;
 
+            // Closing the options from the title fades this canvas to 0, so it is made opaque again.
+            optionsCanvas.GetComponent<CanvasGroup>().alpha = 1;
             optionsCanvas.SetActive(true);
             optionsPanel.transform.localScale = Vector3.zero;
             optionsPanel.SetActive(true);

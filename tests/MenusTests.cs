@@ -61,6 +61,11 @@ public class MenusTests : Play
         Run(7.5f);
         Assert.True(Shown("Title Menu"));
         Assert.Equal("Start", Selected.name);
+        Choose(-1);
+        Press("Cancel");
+        Run(0.5f);
+        Nudge("Vertical", 1f);
+        Assert.Equal("Start", Selected.name);
 
         Press("Submit");
         Run(12f);
@@ -76,6 +81,9 @@ public class MenusTests : Play
         Assert.Same(hub.sceneMusic, SoundManager.CurrentMusic);
         Assert.False(Move.disableControl);
         Assert.True(Game.canPause);
+        // The options the title faded out show again from the pause menu.
+        OpenPauseOptions();
+        Assert.Equal(1f, Scenes.UI.optionsCanvas.GetComponent<CanvasGroup>().alpha);
 
         Restart(0, true);
         Assert.False(Scenes.SceneManager.GetComponent<SceneManager_Hub>().showingTitle);
@@ -164,6 +172,11 @@ public class MenusTests : Play
         Assert.False(Scenes.UI.fullscreenToggle.isOn);
         OpenPauseOptions(2);
         Assert.Equal("1600 x 900", Said("resolution"));
+
+        // A saved choice past this display's list starts on its last resolution.
+        ES2.Save(9, "Firewing64Settings.sav?tag=ResolutionSelected");
+        Restart(1);
+        Assert.Equal(2560, Screen.width);
     }
 
     [Fact]

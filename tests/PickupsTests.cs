@@ -312,5 +312,9 @@ public class ImpulseAndDespawnTests : PickupPlay
         Run(0.5f);
         Assert.False(coin.activeSelf);
         Assert.Same(coin.transform, PathologicalGames.PoolManager.Pools["PoolManager"].Spawn(spilled.transform, Vector3.zero, Quaternion.identity));
+
+        // Spawned again from the pool, it goes back after its time once more.
+        Run(30.5f);
+        Assert.False(coin.activeSelf);
     }
 }

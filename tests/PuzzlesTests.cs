@@ -279,7 +279,15 @@ public class PuzzlesTests : Play
     public void PortalLoadsItsLevelAndTheHubTakesThePlayerBackToItsExit()
     {
         Load(0);
-        beforeWake = null;
+        // Level two holds a manager of its own: the one kept from the hub stays, with its coins.
+        beforeWake = i =>
+        {
+            if (i == 2)
+            {
+                UnityEngine.Object.Instantiate(Scenes.SceneManager.GetComponent<SceneManager_Two>().gameManagerPrefab);
+            }
+        };
+        Game.currentCoins = 4;
         Scenes.Portal(new Vector3(0f, 1f, 3f), 2);
         Hold("Vertical", 1f, 0.6f);
         Run(2f);
@@ -287,6 +295,9 @@ public class PuzzlesTests : Play
         Run(1f);
         Assert.Equal(2, SceneManager.GetActiveScene().buildIndex);
         Assert.Equal(GameManager.activeScene.LevelTwo, Game.level);
+        Assert.Single(UnityEngine.Object.FindObjectsOfType(typeof(GameManager)));
+        Assert.Equal(4, Game.currentCoins);
+        beforeWake = null;
 
         Scenes.Portal(new Vector3(0f, 1f, 3f), 0);
         Hold("Vertical", 1f, 0.6f);
@@ -316,7 +327,7 @@ public class PuzzlesTests : Play
         Run(0.3f);
         Near(new Vector3(10f, 1f, 0f), Player.transform.position);
         Assert.Equal(new Vector3(0f, 6f, -12f), cam.targetOffset);
-        Assert.Equal(new Vector3(0f, 6f, 3f), Player.GetComponent<Health>().respawnPos);
+        Assert.Equal(new Vector3(10f, 6f, 0f), Player.GetComponent<Health>().respawnPos);
         Assert.Equal(0.5f, RenderSettings.ambientIntensity);
         Run(0.3f);
         Hold("Vertical", 1f, 0.5f);
@@ -374,12 +385,15 @@ public class PuzzlesTests : Play
         Scenes.Launcher(new Vector3(0f, 1f, 3f), new Vector3(0f, 31f, 43f));
         WalkTo(0f, 3f);
         Assert.Equal("Press 'Attack' to fire off", Scenes.Prompt.text);
+        // Facing away from the island's axis, the player still flies toward it.
+        Player.transform.rotation = Quaternion.Euler(0f, 45f, 0f);
         Press("Attack");
         Near(new Vector3(0f, 1f, 3f), Player.transform.position);
         Assert.Equal(2f, Camera.main.nearClipPlane);
         Run(1f);
         Assert.True(Player.transform.position.y > 31f);
         Assert.True(Player.transform.position.z > 4f);
+        Assert.InRange(Player.transform.position.x, -0.1f, 0.1f);
         Assert.True(Move.disableControl);
         Run(9.3f);
         Assert.False(Move.disableControl);

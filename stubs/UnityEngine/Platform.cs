@@ -109,7 +109,8 @@ namespace UnityEngine
             header.Write(BigEndian(w));
             header.Write(BigEndian(h));
             header.Write(new byte[] { 8, 2, 0, 0, 0 });
-            string path = Path.Combine(Path.GetDirectoryName(dataPath), filename.TrimStart('/'));
+            // A relative name is taken from the project folder (the one holding dataPath), as the engine does.
+            string path = Path.Combine(Path.GetDirectoryName(dataPath), filename);
             using (FileStream f = File.Create(path))
             {
                 f.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 });
