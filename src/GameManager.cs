@@ -319,17 +319,16 @@ public class GameManager : MonoBehaviour
 
 	public void PlayJingle(AudioClip clipToPlay)
 	{
-		//Lower volume temporarily, for when jingles are playing
-		float originalVolume = SoundManager.GetVolumeMusic();
-		SoundManager.SetVolumeMusic(SoundManager.GetVolumeMusic() * 0.3f);
+		//Lower volume temporarily, for when jingles are playing; the chosen music level is the
+		//original, so a jingle starting during another one does not take the lowered volume
+		float originalVolume = musicLevel;
+		SoundManager.SetVolumeMusic(originalVolume * 0.3f);
 
 		//Play the jingle
 		SoundManager.PlaySFX(clipToPlay, true, 0.0f, originalVolume, 1, transform.position, null, SoundDuckingSetting.DoNotDuck, 0.0f, 1.0f);
 
 		//Bring the volume back up after the song is done playing
 		float waitTime = clipToPlay.length;
-		// A second jingle before this ends saves the lowered volume as original and restores to
-		// it.
 		StartCoroutine(JingleSequence(waitTime, originalVolume));
 	}
 

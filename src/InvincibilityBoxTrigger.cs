@@ -16,6 +16,7 @@ public class InvincibilityBoxTrigger : MonoBehaviour {
 
     
     bool canSpawnParticles=true;
+    IEnumerator particlesTimer;
 
     void Awake()
     {
@@ -68,7 +69,8 @@ public class InvincibilityBoxTrigger : MonoBehaviour {
         // after it plays.
         PathologicalGames.PoolManager.Pools["PoolManager"].Despawn(hitparticle, hitparticle.GetComponent<ParticleSystem>().duration);
 
-        StartCoroutine(ParticlesTimer());
+        particlesTimer = ParticlesTimer();
+        StartCoroutine(particlesTimer);
     }
 
     IEnumerator ParticlesTimer()
@@ -90,6 +92,9 @@ public class InvincibilityBoxTrigger : MonoBehaviour {
     void OnDisable()
     {
         canSpawnParticles = true;
-        StopCoroutine(ParticlesTimer());
+        if (particlesTimer != null)
+        {
+            StopCoroutine(particlesTimer);
+        }
     }
 }

@@ -335,6 +335,8 @@ public class NPC_Race : MonoBehaviour
         player.disableControl = false;
         GameManager.instance.canPause = true;
         uiIcon.SetActive(true);
+        // The player stands at the racer, so the talk prompt shown here answers Attack.
+        player.inDialogArea = true;
         ui.ShowActivationPrompt("Press 'Attack' to speak");
         // Clears the shared choice flag so a later dialog does not see an old "yes".
         GameManager.instance.dialogChoseYes = false;

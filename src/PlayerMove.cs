@@ -1744,6 +1744,10 @@ public class PlayerMove : MonoBehaviour
             SoundManager.PlaySFX(powerupExpiredSound, false, 0.00f, SoundManager.GetVolumeSFX() * 1.0f, 1.0f, transform.position);
         }
 
+        if (currentlyFlying)
+        {
+            flyingGlidingSource.Stop();
+        }
         currentlyFlying = false;
 
         flyingPowerupActive = false;

@@ -107,8 +107,8 @@ public class TeleportInsideScene : MonoBehaviour
         player.GetComponent<CharacterMotor>().ToggleSidescroller(switchToSidescroller, newCameraOffset);
         if (setDestinationRespawn)
         {
-            // Respawn is set 5 units above this trigger, not at destination.
-            player.GetComponent<Health>().respawnPos = new Vector3(transform.position.x, transform.position.y + 5, transform.position.z);
+            // Respawn is set 5 units above the destination.
+            player.GetComponent<Health>().respawnPos = new Vector3(destination.position.x, destination.position.y + 5, destination.position.z);
         }
 
         if (updateAmbientLight)

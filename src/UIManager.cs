@@ -198,6 +198,10 @@ public class UIManager: MonoBehaviour
     /// ahead.
     /// </summary>
     private IEnumerator typingRoutine;
+    /// <summary>
+    /// Kept so a show can stop a hide still waiting to deactivate the navigation canvas.
+    /// </summary>
+    private IEnumerator navigationHideRoutine;
     #endregion
 
     // Use this for initialization
@@ -1380,7 +1384,8 @@ public class UIManager: MonoBehaviour
 
     public void MenuNavigation_Hide()
     {
-        StartCoroutine(ToggleMenuNavigation(false));
+        navigationHideRoutine = ToggleMenuNavigation(false);
+        StartCoroutine(navigationHideRoutine);
     }
 
     /// <summary>
@@ -1391,6 +1396,10 @@ public class UIManager: MonoBehaviour
     {
         if (show)
         {
+            if (navigationHideRoutine != null)
+            {
+                StopCoroutine(navigationHideRoutine);
+            }
             LeanTween.cancel(navigationButtonsPanel);
 
             navigationCanvas.SetActive(true);

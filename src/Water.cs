@@ -95,7 +95,11 @@ public class Water : MonoBehaviour
 
 		if(rb && !other.CompareTag("MainCamera"))
 		{
-			PlaySplashEffects (other.transform.position, other.transform.rotation, true);
+			// The player and enemies have already splashed above.
+			if (!other.CompareTag ("Player") && !other.CompareTag ("Enemy"))
+			{
+				PlaySplashEffects (other.transform.position, other.transform.rotation, true);
+			}
 
 			// Original drag values are recorded only on first entry, so re-entering never stores
 			// the water values as originals.
@@ -123,7 +127,11 @@ public class Water : MonoBehaviour
 
 		if(rb && !other.CompareTag("MainCamera"))
 		{
-			PlaySplashEffects (other.transform.position, other.transform.rotation, false);
+			// The player has already splashed above.
+			if (!other.CompareTag ("Player"))
+			{
+				PlaySplashEffects (other.transform.position, other.transform.rotation, false);
+			}
 
 			if(dragStore.ContainsKey(rb.gameObject) && angularStore.ContainsKey(rb.gameObject))
 			{
@@ -157,7 +165,7 @@ public class Water : MonoBehaviour
 					Vector3 newPos = pos;
 					// Splashes appear at surface height, directly above or below the body.
 					newPos.y = waterSurface; 
-					Quaternion rotation = Quaternion.Euler (270, rot.y, 0);
+					Quaternion rotation = Quaternion.Euler (270, rot.eulerAngles.y, 0);
 					Transform newSplash = PathologicalGames.PoolManager.Pools["PoolManager"].Spawn (splashEnterEffect.transform, newPos, rotation);
 					// Each splash is despawned after its particle system's duration.
 					PathologicalGames.PoolManager.Pools["PoolManager"].Despawn (newSplash, newSplash.GetComponent<ParticleSystem>().duration);
@@ -173,7 +181,7 @@ public class Water : MonoBehaviour
 				{
 					Vector3 newPos = pos;
 					newPos.y = waterSurface;
-					Quaternion rotation = Quaternion.Euler (270, rot.y, 0);
+					Quaternion rotation = Quaternion.Euler (270, rot.eulerAngles.y, 0);
 					Transform newSplash = PathologicalGames.PoolManager.Pools["PoolManager"].Spawn (splashExitEffect.transform, newPos, rotation);
 					PathologicalGames.PoolManager.Pools["PoolManager"].Despawn (newSplash, newSplash.GetComponent<ParticleSystem>().duration);
 				}

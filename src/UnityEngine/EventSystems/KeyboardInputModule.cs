@@ -38,6 +38,7 @@ namespace UnityEngine.EventSystems
         private float m_AnalogThreshold = 0.3f;
 
 		private bool canMove = true;
+		private IEnumerator inputAxisDelay;
  
         protected KeyboardInputModule()
         {
@@ -283,7 +284,14 @@ namespace UnityEngine.EventSystems
 				// While the stick is held, repeat moves come every m_AnalogInputDelay (0.3 s by
 				// default).
 				canMove = false;
-				StartCoroutine(InputAxisDelay());
+				// A delay still running from an earlier move is stopped, so only the latest one
+				// gives the next move back.
+				if (inputAxisDelay != null)
+				{
+					StopCoroutine(inputAxisDelay);
+				}
+				inputAxisDelay = InputAxisDelay();
+				StartCoroutine(inputAxisDelay);
             }
 
             // The timer is reset even when nothing moved. At 30 actions per second the next action
@@ -319,9 +327,13 @@ namespace UnityEngine.EventSystems
  
  		private IEnumerator InputAxisDelay()
 		{
-			// WaitForSeconds runs on scaled time. At Time.timeScale 0, only releasing the stick
-			// makes canMove true again.
-			yield return new WaitForSeconds(m_AnalogInputDelay);
+			// Waits on unscaled time like the rest of the module, so held-stick repeats go on at
+			// Time.timeScale 0.
+			float end = Time.unscaledTime + m_AnalogInputDelay;
+			while (Time.unscaledTime < end)
+			{
+				yield return null;
+			}
 			canMove = true;
 		}
 
