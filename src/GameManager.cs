@@ -89,7 +89,7 @@ public class GameManager : MonoBehaviour
     {
 		// A manager that already persists from an earlier scene is kept and this duplicate is
 		// destroyed, so only the first one survives scene loads.
-        if (_instance != null && _instance != this)
+        if (isActive && _instance != this)
         {
             Destroy(gameObject);
             return;
