@@ -61,9 +61,9 @@ public class FireSaysButton : MonoBehaviour
 		StartCoroutine(LightSequence(litTime, isPlayback));
 	}
 
-	IEnumerator LightSequence(float showTime, bool sequence)
+	IEnumerator LightSequence(float litTime, bool isPlayback)
 	{
-		if (!sequence)
+		if (!isPlayback)
 		{
 			// Reported before the flash so the controller checks input right away.
 			controller.ButtonPressed(buttonNumber);
@@ -76,7 +76,7 @@ public class FireSaysButton : MonoBehaviour
 			SoundManager.PlaySFX(litSound, false, 0.0f, 1.0f, 1, transform.position, null, SoundDuckingSetting.DoNotDuck, 0.0f, 1.0f);
 		}
 
-        yield return new WaitForSeconds(showTime);
+        yield return new WaitForSeconds(litTime);
 
         render.material = originalMaterial;
 	}

@@ -83,7 +83,7 @@ public class PlatformTransport : MonoBehaviour
             // Start the lighting tween to change the level lighting after a certain percentage.
             if (updateAmbientLight && !transitionCalled && movePath.percentage >= (percentageToTransition * 0.01f))
             {
-                LeanTween.value(gameObject, UpdateAI, RenderSettings.ambientIntensity, ambientIntensity, transitionTime).setEase(LeanTweenType.easeInQuad);
+                LeanTween.value(gameObject, UpdateAmbientIntensity, RenderSettings.ambientIntensity, ambientIntensity, transitionTime).setEase(LeanTweenType.easeInQuad);
                 // Set so the fade tween is started only once per platform instance; it is never
                 // reset, so a returned platform does not fade again.
                 transitionCalled = true;
@@ -228,9 +228,9 @@ public class PlatformTransport : MonoBehaviour
     /// <summary>
     /// Called whenever the lighting needs to be updated.
     /// </summary>
-    private void UpdateAI(float newAI)
+    private void UpdateAmbientIntensity(float newIntensity)
     {
-        RenderSettings.ambientIntensity = newAI;
+        RenderSettings.ambientIntensity = newIntensity;
     }
     #endregion
 }

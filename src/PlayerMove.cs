@@ -910,11 +910,10 @@ public class PlayerMove : MonoBehaviour
             // so they are not taken early in a rising jump.
             if (rb.velocity.y < 2.0f && !gliding && !ledgeGrabbed && !playerInWater && !currentlyFlying && !dashing && Physics.Raycast(transform.position, transform.forward, out hit, 1.0f) && !hit.transform.CompareTag("Player"))
             {
-                // Despite its name, "dot" is an angle in degrees. Only surfaces within 20 degrees
-                // of vertical (70 to 110) count as walls.
-                float dot = Vector3.Angle(hit.normal, Vector3.up);
+                // Only surfaces within 20 degrees of vertical (70 to 110) count as walls.
+                float wallAngle = Vector3.Angle(hit.normal, Vector3.up);
 
-                if (input.GetButtonDown("Jump") && dot > 70.0f && dot < 110.0f)
+                if (input.GetButtonDown("Jump") && wallAngle > 70.0f && wallAngle < 110.0f)
                 {
                     wallJumping = true;
                     wallJumpTimer = 0.25f;

@@ -40,7 +40,7 @@ public class SetAmbientLight : MonoBehaviour
                     // Entering also sets a short near clip plane; leaving restores the value
                     // GameManager kept at start.
                     Camera.main.nearClipPlane = 0.025f;
-                    LeanTween.value(gameObject, UpdateAI, RenderSettings.ambientIntensity, ambientIntensity, transitionTime).setEase(LeanTweenType.easeOutQuad);
+                    LeanTween.value(gameObject, UpdateAmbientIntensity, RenderSettings.ambientIntensity, ambientIntensity, transitionTime).setEase(LeanTweenType.easeOutQuad);
 
                 }
             }
@@ -64,14 +64,14 @@ public class SetAmbientLight : MonoBehaviour
                     }
 
                     Camera.main.nearClipPlane = GameManager.instance.startingNearClipPlane;
-                    LeanTween.value(gameObject, UpdateAI, RenderSettings.ambientIntensity, 1, transitionTime).setEase(LeanTweenType.easeOutQuad);
+                    LeanTween.value(gameObject, UpdateAmbientIntensity, RenderSettings.ambientIntensity, 1, transitionTime).setEase(LeanTweenType.easeOutQuad);
                 }
             }
         }
     }
 
-    void UpdateAI (float newAI)
+    void UpdateAmbientIntensity (float newIntensity)
     {
-        RenderSettings.ambientIntensity = newAI;
+        RenderSettings.ambientIntensity = newIntensity;
     }
 }

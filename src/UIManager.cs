@@ -654,14 +654,14 @@ public class UIManager: MonoBehaviour
 
         MenuNavigation_Hide();
 
-        StartCoroutine(AnimateHideDialogCHoices());
+        StartCoroutine(AnimateHideDialogChoices());
     }
 
     /// <summary>
     /// The buttons shrink to zero over 0.2 s before deactivation. Their Animators are re-enabled
     /// before SetActive(false) so they are on for the next ShowDialogChoices.
     /// </summary>
-    IEnumerator AnimateHideDialogCHoices()
+    IEnumerator AnimateHideDialogChoices()
     {
         LeanTween.scale(dialogYes, Vector3.zero, 0.2f)
             .setEase(LeanTweenType.easeInOutQuad);

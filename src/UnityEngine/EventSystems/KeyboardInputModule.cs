@@ -130,11 +130,11 @@ namespace UnityEngine.EventSystems
             {
                 return false;
             }
-            bool flag = ReInput.players.GetPlayer (0).GetButtonDown (this.m_SubmitButton);
-            flag |= ReInput.players.GetPlayer (0).GetButtonDown (this.m_CancelButton);
+            bool shouldActivate = ReInput.players.GetPlayer (0).GetButtonDown (this.m_SubmitButton);
+            shouldActivate |= ReInput.players.GetPlayer (0).GetButtonDown (this.m_CancelButton);
             // Any non-zero raw axis value, or a submit or cancel press, activates the module.
-            flag |= !Mathf.Approximately (ReInput.players.GetPlayer (0).GetAxisRaw (this.m_HorizontalAxis), 0f);
-            return flag | !Mathf.Approximately (ReInput.players.GetPlayer (0).GetAxisRaw (this.m_VerticalAxis), 0f);
+            shouldActivate |= !Mathf.Approximately (ReInput.players.GetPlayer (0).GetAxisRaw (this.m_HorizontalAxis), 0f);
+            return shouldActivate | !Mathf.Approximately (ReInput.players.GetPlayer (0).GetAxisRaw (this.m_VerticalAxis), 0f);
         }
  
         public override void ActivateModule()
@@ -166,12 +166,12 @@ namespace UnityEngine.EventSystems
         {
             // Priority order: if a selected object consumes the update event, no move runs that
             // frame. If a move is consumed, submit and cancel are skipped.
-            bool flag = this.SendUpdateEventToSelectedObject();
-            if (!flag)
+            bool usedEvent = this.SendUpdateEventToSelectedObject();
+            if (!usedEvent)
             {
-                flag |= this.SendMoveEventToSelectedObject();
+                usedEvent |= this.SendMoveEventToSelectedObject();
             }
-            if (!flag)
+            if (!usedEvent)
             {
                 this.SendSubmitEventToSelectedObject();
             }
@@ -201,9 +201,9 @@ namespace UnityEngine.EventSystems
         {
             // A fresh press of either axis skips the repeat timer. Otherwise moves wait until
             // m_NextAction.
-            bool flag = ReInput.players.GetPlayer (0).GetButtonDown (this.m_HorizontalAxis);
-            flag |= ReInput.players.GetPlayer (0).GetButtonDown (this.m_VerticalAxis);
-            return flag | time > this.m_NextAction;
+            bool allow = ReInput.players.GetPlayer (0).GetButtonDown (this.m_HorizontalAxis);
+            allow |= ReInput.players.GetPlayer (0).GetButtonDown (this.m_VerticalAxis);
+            return allow | time > this.m_NextAction;
         }
 
 		private Vector2 GetRawMoveVector()
