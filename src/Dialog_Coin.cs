@@ -166,7 +166,7 @@ public class Dialog_Coin : MonoBehaviour
                     // The crystal appears 4 units above the player, matching the crystal sound and
                     // particle position.
                     crystalSpawnPos.y += 4;
-                    GameObject crystal = Instantiate(coinCrystal, crystalSpawnPos, transform.rotation) as GameObject;
+                    GameObject crystal = Instantiate(coinCrystal, crystalSpawnPos, transform.rotation);
                     crystal.name = "Crystal (Coin)";
 
                     if (crystalSpawnSound) SoundManager.PlaySFX(crystalSpawnSound, false, 0f, SoundManager.GetVolumeSFX() * 1f, 1f, crystalSpawnPos, null, SoundDuckingSetting.DoNotDuck, 0f, 1f);

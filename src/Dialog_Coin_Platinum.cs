@@ -161,7 +161,7 @@ public class Dialog_Coin_Platinum : MonoBehaviour
                     // The crystal is placed 4 units above the player, and its sound and particles
                     // share that point.
                     crystalSpawnPos.y += 4;
-                    GameObject crystal = Instantiate(coinCrystal, crystalSpawnPos, transform.rotation) as GameObject;
+                    GameObject crystal = Instantiate(coinCrystal, crystalSpawnPos, transform.rotation);
                     // Same object name as the regular coin trader's crystal, so anything that
                     // finds it by name treats both alike.
                     crystal.name = "Crystal (Coin)";

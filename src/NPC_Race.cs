@@ -303,7 +303,7 @@ public class NPC_Race : MonoBehaviour
             // The crystal appears 4 units above the player.
             crystalSpawnPos.y += 4.0f;
             yield return new WaitForSeconds(0.2f);
-            GameObject crystal = Instantiate(raceCrystal, crystalSpawnPos, transform.rotation) as GameObject;
+            GameObject crystal = Instantiate(raceCrystal, crystalSpawnPos, transform.rotation);
             crystal.name = "Crystal (Race)";
             if (crystalSpawnSound)
             {

@@ -50,7 +50,7 @@ public class SceneManager_Hub : MonoBehaviour
     {
         if (FindObjectOfType (typeof(GameManager)) == null)
         {
-            GameObject go = Instantiate(gameManagerPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+            GameObject go = Instantiate(gameManagerPrefab, Vector3.zero, Quaternion.identity);
             go.name = "GameManager";
             Debug.Log("No GameManager found in the scene so we have created one.");
         }

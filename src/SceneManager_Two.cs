@@ -45,7 +45,7 @@ public class SceneManager_Two : MonoBehaviour
 	{
 		if (FindObjectOfType(typeof(GameManager)) == null)
 		{
-			GameObject gameManager = (GameObject)Instantiate(gameManagerPrefab, Vector3.zero, Quaternion.identity);
+			GameObject gameManager = Instantiate(gameManagerPrefab, Vector3.zero, Quaternion.identity);
 			gameManager.name = "GameManager";
 			Debug.Log("No GameManager found in the scene so we have created one.");
 		}
