@@ -119,7 +119,7 @@ public class NPC_Race : MonoBehaviour
     private void Update()
     {
         // Count how long since character was grounded
-        NPCgroundedCount = NPCGrounded ? NPCgroundedCount += Time.deltaTime : 0.0f;
+        NPCgroundedCount = NPCGrounded ? NPCgroundedCount + Time.deltaTime : 0.0f;
         // Rotate UI Icon relative to main camera
         Vector3 iconRot = camFollow.transform.position - uiIcon.transform.position;
         iconRot.y = 0.0f;

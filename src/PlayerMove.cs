@@ -1329,8 +1329,7 @@ public class PlayerMove : MonoBehaviour
                 // airborne material are not triggered.
                 if (slope > slopeLimit)
                 {
-                    Vector3 temp = new Vector3(0, -slideAmount, 0);
-                    rb.AddForce(temp, ForceMode.Force);
+                    rb.AddForce(new Vector3(0, -slideAmount, 0), ForceMode.Force);
                     return false;
                 }
 

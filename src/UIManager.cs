@@ -478,7 +478,7 @@ public class UIManager: MonoBehaviour
     /// </summary>
     IEnumerator AnimateCrystalsCollectedText()
     {
-        Vector3 letterScale = new Vector3(1, 1, 1);
+        Vector3 letterScale = Vector3.one;
         Vector3 preScale = new Vector3(10, 10, 10);
         Vector3 pulseScale = new Vector3(1.2f, 1.2f, 1.2f);
 
@@ -495,7 +495,7 @@ public class UIManager: MonoBehaviour
         }
 
         //pulse the letters twice
-        for(int i = 0; i < 2f; i++)
+        for(int i = 0; i < 2; i++)
         {
             for (int l = 0; l < collectedTextLetters.Length; l++)
             {

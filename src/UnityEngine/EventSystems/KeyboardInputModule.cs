@@ -304,11 +304,9 @@ namespace UnityEngine.EventSystems
         {
             BaseEventData baseEventData = this.GetBaseEventData();
             base.eventSystem.SetSelectedGameObject(null, baseEventData);
-            bool result = false;
             GameObject lastSelectedGameObject = base.eventSystem.lastSelectedGameObject;
-            result = true;
             base.eventSystem.SetSelectedGameObject(lastSelectedGameObject, baseEventData);
-            return result;
+            return true;
         }
  
         private bool SendUpdateEventToSelectedObject()
